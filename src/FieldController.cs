@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FieldController : MonoBehaviour
+{
+    /// <summary>
+    /// Tile data read by DragonGround for placement height.
+    /// </summary>
+    public Field Field;
+}
