@@ -1,5 +1,4 @@
 using obsavia;
-using obsavia.CsTable;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;

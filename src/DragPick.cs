@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using System.Linq;
-using BitStrings;
 using UnityEngine.EventSystems;
 
 

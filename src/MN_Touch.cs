@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using BitBenderGames;
-using SockPuppetSock.Core;
 using cakeslice;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Singleton for tile touch handling: keeps the one highlighted tile, applies editor changes to it,
