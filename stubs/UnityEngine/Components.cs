@@ -1,0 +1,290 @@
+// Stand-in for the engine's assets and built-in components (UnityEngine: Camera, Physics, renderers, audio, Animator, ...).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Material() { }
+        public Material(Material source)
+        {
+            color = source.color;
+            name = source.name;
+        }
+    }
+
+    public class Sprite : Object { }
+
+    public class AudioClip : Object { }
+
+    public class TextAsset : Object
+    {
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; }
+    }
+
+    public class Renderer : Behaviour
+    {
+        public Material material;
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SkinnedMeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+
+    public class Light : Behaviour
+    {
+        public float intensity = 1;
+        public Color color = Color.white;
+    }
+
+    public class ParticleSystem : Component
+    {
+        public float startSize = 1;
+    }
+
+    public class Canvas : Behaviour
+    {
+        public Camera worldCamera;
+    }
+
+    public class CanvasGroup : Component
+    {
+        public float alpha = 1;
+        public bool blocksRaycasts = true;
+        public bool interactable = true;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public float volume = 1;
+        public AudioClip clip;
+        public bool loop;
+        public bool isPlaying;
+        // What it played last (Play or PlayOneShot); there is no sound device here.
+        public AudioClip lastPlayed;
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+            lastPlayed = clip;
+        }
+        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1) => lastPlayed = oneShot;
+        public void Stop() => isPlaying = false;
+    }
+
+    public class Animation : Behaviour
+    {
+        public bool isPlaying;
+        public string clip = "";
+
+        public bool Play() => isPlaying = true;
+        public bool Play(string animation)
+        {
+            clip = animation;
+            return isPlaying = true;
+        }
+    }
+
+    // Parameters plus host-set animation events: a trigger sends its method after the event's seconds,
+    // a bool sends it every that many seconds while true; the float "speed" divides the seconds.
+    public class Animator : MonoBehaviour
+    {
+        [Serializable]
+        internal class AnimEvent
+        {
+            public string parameter, method;
+            public float seconds;
+            [NonSerialized] internal float due = -1;
+        }
+
+        internal List<AnimEvent> events = new List<AnimEvent>();
+        [NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        [NonSerialized] Dictionary<string, float> floats = new Dictionary<string, float>();
+        public string state = "";
+
+        public void AddEvent(string parameter, float seconds, string method) => events.Add(new AnimEvent { parameter = parameter, seconds = seconds, method = method });
+
+        float Delay(AnimEvent e)
+        {
+            float speed = GetFloat("speed", 1);
+            return speed > 0 ? e.seconds / speed : float.PositiveInfinity;
+        }
+
+        public void SetTrigger(string name)
+        {
+            foreach (AnimEvent e in events)
+                if (e.parameter == name)
+                    e.due = Time.time + Delay(e);
+        }
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            bools[name] = value;
+            foreach (AnimEvent e in events)
+                if (e.parameter == name && value != was)
+                    e.due = value ? Time.time + Delay(e) : -1;
+        }
+        public void SetFloat(string name, float value) => floats[name] = value;
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
+        public float GetFloat(string name) => GetFloat(name, 0);
+        float GetFloat(string name, float missing) => floats.TryGetValue(name, out float v) ? v : missing;
+
+        public void Play(string stateName)
+        {
+            state = stateName;
+            foreach (AnimEvent e in events)
+                if (!bools.ContainsKey(e.parameter))
+                    e.due = -1;
+        }
+
+        void Update()
+        {
+            foreach (AnimEvent e in events.ToArray())
+                if (e.due >= 0 && Time.time >= e.due)
+                {
+                    e.due = GetBool(e.parameter) ? e.due + Delay(e) : -1;
+                    SendMessage(e.method);
+                }
+        }
+
+        // As the engine does, a deactivated Animator forgets its parameters and pending events.
+        void OnDisable()
+        {
+            bools.Clear();
+            floats.Clear();
+            foreach (AnimEvent e in events)
+                e.due = -1;
+        }
+    }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60;
+        public float orthographicSize = 5;
+        public float nearClipPlane = 0.3f;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (GameObject go in GameObject.all)
+                    if (go.CompareTag("MainCamera") && go.activeInHierarchy && go.GetComponent<Camera>() is Camera c && c.enabled)
+                        return c;
+                return null;
+            }
+        }
+
+        float TanHalf => (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+        float Aspect => (float)Screen.width / Screen.height;
+
+        // Perspective: the ray from the camera through that pixel of the screen.
+        public Ray ScreenPointToRay(Vector3 pos)
+        {
+            float nx = pos.x / Screen.width * 2 - 1, ny = pos.y / Screen.height * 2 - 1;
+            Vector3 dir = transform.rotation * new Vector3(nx * TanHalf * Aspect, ny * TanHalf, 1);
+            return new Ray(transform.position, dir);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 world)
+        {
+            Vector3 p = Quaternion.Inverse(transform.rotation) * (world - transform.position);
+            float sx = (p.x / (p.z * TanHalf * Aspect) + 1) / 2 * Screen.width;
+            float sy = (p.y / (p.z * TanHalf) + 1) / 2 * Screen.height;
+            return new Vector3(sx, sy, p.z);
+        }
+    }
+
+    public class Collider : Behaviour { }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
+    }
+
+    public static class Physics
+    {
+        // Hits the nearest enabled BoxCollider of an active object, as an axis-aligned box (position and lossy scale).
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity)
+        {
+            hit = default;
+            float best = maxDistance;
+            foreach (GameObject go in GameObject.all)
+            {
+                if (!go.activeInHierarchy)
+                    continue;
+                foreach (Component c in go.components)
+                {
+                    if (!(c is BoxCollider box) || !box.enabled || box.destroyed)
+                        continue;
+                    Vector3 mid = box.transform.TransformPoint(box.center), s = box.transform.lossyScale;
+                    Vector3 half = new Vector3(Math.Abs(box.size.x * s.x), Math.Abs(box.size.y * s.y), Math.Abs(box.size.z * s.z)) / 2;
+                    if (Enter(ray, mid - half, mid + half, out float t) && t <= best)
+                    {
+                        best = t;
+                        hit = new RaycastHit { collider = box, distance = t, point = ray.GetPoint(t) };
+                    }
+                }
+            }
+            return hit.collider != null;
+        }
+
+        // Slab test; a ray that starts inside the box does not hit it.
+        static bool Enter(Ray ray, Vector3 min, Vector3 max, out float tEnter)
+        {
+            float t0 = 0, t1 = float.PositiveInfinity;
+            float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+            float[] lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+            bool inside = true;
+            for (int i = 0; i < 3; i++)
+            {
+                inside &= o[i] > lo[i] && o[i] < hi[i];
+                if (Math.Abs(d[i]) < 1e-9f)
+                {
+                    if (o[i] < lo[i] || o[i] > hi[i])
+                    {
+                        tEnter = 0;
+                        return false;
+                    }
+                    continue;
+                }
+                float a = (lo[i] - o[i]) / d[i], b = (hi[i] - o[i]) / d[i];
+                t0 = Math.Max(t0, Math.Min(a, b));
+                t1 = Math.Min(t1, Math.Max(a, b));
+            }
+            tEnter = t0;
+            return !inside && t0 <= t1;
+        }
+    }
+
+    public static class Gizmos
+    {
+        // Gizmos are drawn in the editor only; a player draws nothing.
+        public static Color color;
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+
+    public class AndroidJavaObject
+    {
+        public readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+
+        // There is no Java runtime here: no static field has a value.
+        public T GetStatic<T>(string fieldName) => default;
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
