@@ -44,7 +44,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1;
-        public Color color = Color.white;
     }
 
     public class ParticleSystem : Component
@@ -61,7 +60,6 @@ namespace UnityEngine
     {
         public float alpha = 1;
         public bool blocksRaycasts = true;
-        public bool interactable = true;
     }
 
     public class AudioSource : Behaviour
@@ -69,30 +67,19 @@ namespace UnityEngine
         public float volume = 1;
         public AudioClip clip;
         public bool loop;
-        public bool isPlaying;
         // What it played last (Play or PlayOneShot); there is no sound device here.
         public AudioClip lastPlayed;
 
-        public void Play()
-        {
-            isPlaying = clip != null;
-            lastPlayed = clip;
-        }
+        public void Play() => lastPlayed = clip;
         public void PlayOneShot(AudioClip oneShot, float volumeScale = 1) => lastPlayed = oneShot;
-        public void Stop() => isPlaying = false;
     }
 
     public class Animation : Behaviour
     {
+        // There are no clips here: playing is recorded.
         public bool isPlaying;
-        public string clip = "";
 
         public bool Play() => isPlaying = true;
-        public bool Play(string animation)
-        {
-            clip = animation;
-            return isPlaying = true;
-        }
     }
 
     // Parameters plus host-set animation events: a trigger sends its method after the event's seconds,
@@ -135,8 +122,8 @@ namespace UnityEngine
                     e.due = value ? Time.time + Delay(e) : -1;
         }
         public void SetFloat(string name, float value) => floats[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public float GetFloat(string name) => GetFloat(name, 0);
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         float GetFloat(string name, float missing) => floats.TryGetValue(name, out float v) ? v : missing;
 
         public void Play(string stateName)
@@ -171,7 +158,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60;
         public float orthographicSize = 5;
-        public float nearClipPlane = 0.3f;
 
         public static Camera main
         {
@@ -276,8 +262,7 @@ namespace UnityEngine
 
     public class AndroidJavaObject
     {
-        public readonly string className;
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         // There is no Java runtime here: no static field has a value.
         public T GetStatic<T>(string fieldName) => default;

@@ -20,14 +20,11 @@ namespace UnityEngine
         volatile bool finished;
         string body = "", fail;
 
-        public readonly string url;
-
         public WWW(string url) : this(url, null) { }
 
         // POST with the url-encoded form when there is one, GET otherwise.
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try

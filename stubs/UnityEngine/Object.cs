@@ -23,13 +23,8 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj) => PlayerLoop.Destroy(obj);
-        public static void DontDestroyOnLoad(Object target)
-        {
-            // There is one scene and it is never unloaded; the mark is kept for the record.
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go)
-                go.transform.root.gameObject.keepOnLoad = true;
-        }
+        // There is one scene and it is never unloaded, so every object already outlives scene loads.
+        public static void DontDestroyOnLoad(Object target) { }
 
         public static Object FindObjectOfType(Type type)
         {
@@ -58,11 +53,10 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        internal bool prefab, keepOnLoad;
+        internal bool prefab;
         bool active = true;
 
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
@@ -108,22 +102,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy)
-                return default;
-            T c = GetComponent<T>();
-            if (c != null)
-                return c;
-            foreach (Transform child in transform.children)
-            {
-                c = child.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (c != null)
-                    return c;
-            }
-            return default;
-        }
-        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -163,8 +141,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => gameObject.tag == t;
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
@@ -183,7 +159,6 @@ namespace UnityEngine
                 (this as MonoBehaviour)?.Refresh();
             }
         }
-        public bool isActiveAndEnabled => on && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -240,11 +215,11 @@ namespace UnityEngine
                 Call("OnDisable");
             }
             if (!gameObject.activeInHierarchy)
-                PlayerLoop.routines.RemoveAll(r => r.owner == this);
+                foreach (Coroutine r in PlayerLoop.routines.Where(r => r.owner == this).ToArray())
+                    r.Stop();
         }
 
         public void Invoke(string methodName, float time) => PlayerLoop.invokes.Add((this, methodName, Time.time + time));
-        public void CancelInvoke(string methodName) => PlayerLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
 
         public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Call(methodName), methodName);
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
@@ -266,12 +241,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in PlayerLoop.routines.Where(r => r.owner == this && r.name == methodName).ToArray())
-                c.Stop();
-        }
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in PlayerLoop.routines.Where(r => r.owner == this).ToArray())
                 c.Stop();
         }
 
@@ -334,7 +303,6 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             go.tag = src.tag;
-            go.layer = src.layer;
             if (!src.activeSelf)
                 go.SetActive(false);
             map[src] = go;

@@ -110,7 +110,7 @@ namespace UnityEngine
                 c.destroyed = true;
                 Forget(c);
             }
-            else
+            else if (!(obj is Component))
                 obj.destroyed = true;
         }
 
@@ -127,7 +127,8 @@ namespace UnityEngine
 
         static void Forget(Component c)
         {
-            routines.RemoveAll(r => r.owner == c);
+            foreach (Coroutine r in routines.Where(r => r.owner == c).ToArray())
+                r.Stop();
             invokes.RemoveAll(i => i.owner == c);
         }
 
@@ -266,7 +267,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);
         public static void LogException(Exception e) => Console.Error.WriteLine(e);
     }
@@ -283,13 +283,10 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 640;
         public static int height { get; private set; } = 960;
-        public static bool fullScreen { get; private set; }
-
         public static void SetResolution(int w, int h, bool full)
         {
             width = w;
             height = h;
-            fullScreen = full;
         }
     }
 
@@ -342,7 +339,7 @@ namespace UnityEngine
         static void Set(string key, char type, string value)
         {
             Values[key] = type + value;
-            Save();
+            Write();
         }
         static string Get(string key, char type) => Values.TryGetValue(key, out string v) && v[0] == type ? v.Substring(1) : null;
 
@@ -352,13 +349,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string s ? int.Parse(s, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string s ? float.Parse(s, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-        public static void Save()
+        static void Write()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));

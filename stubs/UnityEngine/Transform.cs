@@ -1,10 +1,9 @@
 // Stand-in for the engine's Transform, RectTransform and RectTransformUtility (UnityEngine).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentT;
@@ -17,7 +16,6 @@ namespace UnityEngine
         public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 position
         {
@@ -29,12 +27,8 @@ namespace UnityEngine
             get => parentT == null ? localRotation : parentT.rotation * localRotation;
             set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -87,13 +81,6 @@ namespace UnityEngine
             parentT.children.Remove(this);
             parentT.children.Add(this);
         }
-        public void SetAsFirstSibling()
-        {
-            if (parentT == null)
-                return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(0, this);
-        }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -115,7 +102,6 @@ namespace UnityEngine
             else
                 rotation = q * rotation;
         }
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
 
         // AddComponent<RectTransform>: the object's Transform is replaced by a RectTransform in its place.
         internal RectTransform ReplaceWithRect()

@@ -15,13 +15,11 @@ namespace UnityEngine.Events
         internal List<Delegate> calls = new List<Delegate>();
 
         protected void Add(Delegate d) => calls.Add(d);
-        protected void Remove(Delegate d) => calls.Remove(d);
         protected void Fire(params object[] args)
         {
             foreach (Delegate d in calls.ToArray())
                 d.DynamicInvoke(args);
         }
-        public void RemoveAllListeners() => calls.Clear();
 
         // Instantiate's copy: the same listeners, those aimed at objects of the cloned hierarchy aimed at their clones.
         internal UnityEventBase CloneWith(Dictionary<Object, Object> map)
@@ -36,7 +34,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() => Fire();
     }
 
@@ -44,7 +41,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => Fire(arg0);
     }
 
@@ -52,7 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) => Fire(arg0, arg1);
     }
 }
@@ -78,17 +73,12 @@ namespace UnityEngine.UI
         public float fillAmount = 1;
     }
 
-    public class Selectable : Behaviour
-    {
-        public bool interactable = true;
-    }
-
-    public class Button : Selectable
+    public class Button : Behaviour
     {
         public UnityEvent onClick = new UnityEvent();
     }
 
-    public class InputField : Selectable
+    public class InputField : Behaviour
     {
         public Text textComponent;
         public UnityEvent<string> onEndEdit = new UnityEvent<string>();
@@ -107,7 +97,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Behaviour
     {
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
         bool on;
@@ -125,10 +115,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Behaviour
     {
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
-        public float minValue = 0, maxValue = 1;
         float v;
 
         public float value
@@ -136,7 +125,7 @@ namespace UnityEngine.UI
             get => v;
             set
             {
-                float n = Mathf.Clamp(value, minValue, maxValue);
+                float n = Mathf.Clamp01(value);
                 if (n == v)
                     return;
                 v = n;
@@ -153,11 +142,9 @@ namespace UnityEngine.EventSystems
         public Vector2 position;
     }
 
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 }
