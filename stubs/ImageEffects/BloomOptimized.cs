@@ -1,0 +1,9 @@
+// Stand-in for the standard assets' bloom image effect (UnityStandardAssets.ImageEffects.BloomOptimized).
+using UnityEngine;
+
+namespace UnityStandardAssets.ImageEffects
+{
+    public class BloomOptimized : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the touch-camera asset's camera (HCamera; global namespace, as DragPick reaches it without a using).
+using UnityEngine;
+
+public class HCamera : MonoBehaviour
+{
+    public static HCamera Instance;
+    public bool DraggingSceneObject;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    // A scene object is being dragged, so the camera must not pan with this touch.
+    public void OnDragSceneObject()
+    {
+        DraggingSceneObject = true;
+    }
+}
