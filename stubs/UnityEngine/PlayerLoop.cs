@@ -46,8 +46,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = 1f / 30f;
             Time.deltaTime = Time.unscaledDeltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.unscaledDeltaTime;
-            Time.frameCount = frame;
             Input.NextFrame();
             behaviours.RemoveAll(b => b.destroyed);
             foreach (MonoBehaviour b in behaviours.ToArray())
@@ -144,9 +142,8 @@ namespace UnityEngine
             loading = false;
             Quit = false;
             frame = 0;
-            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.timeScale = 1;
-            Time.frameCount = 0;
             Input.Clear();
             PlayerPrefs.Unload();
             OnReset?.Invoke();
@@ -155,9 +152,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime, unscaledTime, unscaledDeltaTime;
+        public static float time, deltaTime, unscaledDeltaTime;
         public static float timeScale = 1;
-        public static int frameCount;
     }
 
     public class YieldInstruction { }
