@@ -82,8 +82,8 @@ namespace UnityEngine
         public bool Play() => isPlaying = true;
     }
 
-    // Parameters plus host-set animation events: a trigger sends its method after the event's seconds,
-    // a bool sends it every that many seconds while true; the float "speed" divides the seconds.
+    // Parameters plus host-set animation events: a trigger sends its method when its clip has played the event's
+    // seconds, a bool sends it every that many seconds while true; the clip plays at the float "speed" (1 when unset).
     public class Animator : MonoBehaviour
     {
         [Serializable]
@@ -91,7 +91,7 @@ namespace UnityEngine
         {
             public string parameter, method;
             public float seconds;
-            [NonSerialized] internal float due = -1;
+            [NonSerialized] internal float left = -1;
         }
 
         internal List<AnimEvent> events = new List<AnimEvent>();
@@ -101,17 +101,11 @@ namespace UnityEngine
 
         public void AddEvent(string parameter, float seconds, string method) => events.Add(new AnimEvent { parameter = parameter, seconds = seconds, method = method });
 
-        float Delay(AnimEvent e)
-        {
-            float speed = GetFloat("speed", 1);
-            return speed > 0 ? e.seconds / speed : float.PositiveInfinity;
-        }
-
         public void SetTrigger(string name)
         {
             foreach (AnimEvent e in events)
                 if (e.parameter == name)
-                    e.due = Time.time + Delay(e);
+                    e.left = e.seconds;
         }
         public void SetBool(string name, bool value)
         {
@@ -119,27 +113,28 @@ namespace UnityEngine
             bools[name] = value;
             foreach (AnimEvent e in events)
                 if (e.parameter == name && value != was)
-                    e.due = value ? Time.time + Delay(e) : -1;
+                    e.left = value ? e.seconds : -1;
         }
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => GetFloat(name, 0);
+        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        float GetFloat(string name, float missing) => floats.TryGetValue(name, out float v) ? v : missing;
 
+        // Jumping to a state drops the clip events still pending; those of a bool that is on go on.
         public void Play(string stateName)
         {
             state = stateName;
             foreach (AnimEvent e in events)
-                if (!bools.ContainsKey(e.parameter))
-                    e.due = -1;
+                if (!GetBool(e.parameter))
+                    e.left = -1;
         }
 
         void Update()
         {
+            float speed = floats.TryGetValue("speed", out float s) ? s : 1;
             foreach (AnimEvent e in events.ToArray())
-                if (e.due >= 0 && Time.time >= e.due)
+                if (e.left >= 0 && (e.left -= Time.deltaTime * speed) <= 1e-5f)
                 {
-                    e.due = GetBool(e.parameter) ? e.due + Delay(e) : -1;
+                    e.left = GetBool(e.parameter) ? e.left + e.seconds : -1;
                     SendMessage(e.method);
                 }
         }
@@ -150,7 +145,7 @@ namespace UnityEngine
             bools.Clear();
             floats.Clear();
             foreach (AnimEvent e in events)
-                e.due = -1;
+                e.left = -1;
         }
     }
 
