@@ -82,7 +82,7 @@ public class AtkParticle : MonoBehaviour
                 }
             }
 
-            if (_dragon._type == eParticle_Type.blue || _dragon._type == eParticle_Type.Green)
+            if (_dragon._type == eParticle_Type.Blue || _dragon._type == eParticle_Type.Green)
             {
                 AudioClip clip = Resources.Load<AudioClip>("sound/fire");
                 _dragon._audio.volume = 0.5f * ObscuredPrefs.GetFloat("EFFECT_VOLUME", 0.5f);

@@ -1,0 +1,79 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Posts forms to the game server. ServerUrl (set by the host) replaces the scheme and host of
+/// every URL; when it is empty the server counts as unreachable and the game runs offline.
+/// </summary>
+public class MN_Net : MonoBehaviour
+{
+    private static MN_Net instance;
+    public string ServerUrl;
+    private int requests;
+
+    public static MN_Net Instance
+    {
+        get
+        {
+            if (!instance)
+            {
+                instance = FindObjectOfType(typeof(MN_Net)) as MN_Net;
+                if (!instance)
+                {
+                    GameObject _object = new GameObject();
+                    _object.name = "[MN_Net]";
+
+                    DontDestroyOnLoad(_object);
+
+                    instance = _object.AddComponent(typeof(MN_Net)) as MN_Net;
+                }
+            }
+            return instance;
+        }
+    }
+
+    /// <summary>
+    /// The server can be reached.
+    /// </summary>
+    public bool _aya
+    {
+        get { return !string.IsNullOrEmpty(ServerUrl); }
+    }
+
+    /// <summary>
+    /// A request is under way.
+    /// </summary>
+    public bool _ing
+    {
+        get { return requests > 0; }
+    }
+
+    public WWW POST(string url, Dictionary<string, string> fields)
+    {
+        WWWForm form = new WWWForm();
+        if (fields != null)
+        {
+            foreach (KeyValuePair<string, string> field in fields)
+                form.AddField(field.Key, field.Value);
+        }
+
+        WWW www = new WWW(ReplaceHost(url), form);
+        requests++;
+        StartCoroutine(WaitDone(www));
+        return www;
+    }
+
+    string ReplaceHost(string url)
+    {
+        if (!_aya)
+            return url;
+        return ServerUrl.TrimEnd('/') + new System.Uri(url).PathAndQuery;
+    }
+
+    IEnumerator WaitDone(WWW www)
+    {
+        yield return www;
+        requests--;
+    }
+}
