@@ -403,9 +403,15 @@ public class Runner
 
     void Show(string what)
     {
+        if (what == "Time")
+        {
+            output.WriteLine(string.Format("Time: time = {0}, timeScale = {1}", Fmt(Time.time), Fmt(Time.timeScale)));
+            return;
+        }
         List<Component> comps = new List<Component>();
         GameObject go;
-        if (what.Contains('/') || scene.Roots.Any(r => r && r.name == what))
+        bool isPath = what.Contains('/') || scene.Roots.Any(r => r && r.name == what) || !ComponentTypes().Any(t => t.Name == what);
+        if (isPath)
         {
             go = Find(what);
             comps.AddRange(ComponentTypes().Select(go.GetComponent).Where(x => x != null && !(x is Transform)).Distinct());
@@ -415,8 +421,9 @@ public class Runner
             comps.Add(FindComponent(what));
             go = comps[0].gameObject;
         }
-        output.WriteLine(PathOf(go.transform) + (go.activeInHierarchy ? " (shown)" : " (hidden)"));
-        if (comps.Count != 1 || comps[0].gameObject != go || what.Contains('/') || scene.Roots.Any(r => r && r.name == what))
+        Vector3 at = go.transform.position;
+        output.WriteLine(PathOf(go.transform) + (go.activeInHierarchy ? " (shown)" : " (hidden)") + " at " + Fmt(at) + (go.transform.localScale == Vector3.one ? "" : " scale " + Fmt(go.transform.localScale)));
+        if (isPath)
         {
             List<string> children = Children(go.transform).Select(c => c.name + (c.gameObject.activeSelf ? "" : " (hidden)")).ToList();
             if (children.Count > 0)
@@ -430,7 +437,7 @@ public class Runner
                 output.WriteLine("  " + c.GetType().Name + ": " + string.Join(", ", Fields(c)));
                 continue;
             }
-            output.WriteLine("  " + c.GetType().Name + ":");
+            output.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled):" : ":"));
             foreach (string l in Fields(c))
                 output.WriteLine("    " + l);
         }
@@ -471,7 +478,7 @@ public class Runner
     /// <summary>
     /// Texts as their text, objects as shown or hidden, numbers, list counts.
     /// </summary>
-    public static string Fmt(object v)
+    public static string Fmt(object v, int depth = 0)
     {
         switch (v)
         {
@@ -486,8 +493,9 @@ public class Runner
             case InputField f: return "\"" + f.text + "\"";
             case Toggle tg: return tg.isOn ? "on" : "off";
             case Slider sl: return Fmt(sl.value);
-            case Image im: return "image fill " + Fmt(im.fillAmount) + (im.gameObject.activeInHierarchy ? " shown" : " hidden");
+            case Image im: return "image fill " + Fmt(im.fillAmount) + (im.color.a < 1 ? " alpha " + Fmt(im.color.a) : "") + (im.gameObject.activeInHierarchy ? " shown" : " hidden");
             case CanvasGroup cg: return "alpha " + Fmt(cg.alpha);
+            case AudioSource au: return "volume " + Fmt(au.volume) + ", clip " + Fmt(au.clip) + ", last played " + Fmt(au.lastPlayed);
             case GameObject g: return g.name + (g.activeInHierarchy ? " shown" : " hidden");
             case Behaviour b: return b.name + (b.gameObject.activeInHierarchy ? (b.enabled ? " shown" : " disabled") : " hidden");
             case Component c: return c.name + (c.gameObject.activeInHierarchy ? " shown" : " hidden");
@@ -495,6 +503,9 @@ public class Runner
             case ICollection col: return col.Count + " item(s)" + Items(col);
         }
         Type type = v.GetType();
+        if (type.Assembly == typeof(CVS_UI).Assembly && type.IsClass && depth < 1)
+            return "{" + string.Join(", ", type.GetFields().Select(f => f.Name + "=" + Fmt(f.GetValue(v), depth + 1))
+                .Concat(type.GetProperties().Where(p => p.GetIndexParameters().Length == 0).Select(p => p.Name + "=" + Fmt(p.GetValue(v), depth + 1)))) + "}";
         if (type.IsValueType && !type.IsPrimitive && !type.IsEnum)
             return "{" + string.Join(", ", type.GetFields().Select(f => f.Name + "=" + Fmt(f.GetValue(v)))) + "}";
         return v.ToString();
