@@ -85,8 +85,14 @@ public class Runner
         return frame == null ? "" : " (" + frame.Trim() + ")";
     }
 
+    /// <summary>
+    /// One frame. Frames run as fast as they can, except while a server request is under way:
+    /// then each takes its 1/30 s of real time, so that the reply can come in.
+    /// </summary>
     public void Frame()
     {
+        if (scene.Net && scene.Net._ing)
+            System.Threading.Thread.Sleep(1000 / Fps);
         PlayerLoop.Tick();
         WatchToasts();
     }
