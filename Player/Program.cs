@@ -28,7 +28,7 @@ public static class Program
         }
 
         Scene.Build(data, server);
-        Runner runner = new Runner(Console.Out);
+        Runner runner = new Runner(Console.Out) { Echo = script != null };
         using (TextReader input = script != null ? File.OpenText(script) : Console.In)
         {
             // The first frame runs the Starts.

@@ -27,6 +27,11 @@ public class Runner
     /// </summary>
     public bool Done;
 
+    /// <summary>
+    /// Print each command before its output (the Player does so for a script).
+    /// </summary>
+    public bool Echo;
+
     public Runner(TextWriter output, Scene scene = null)
     {
         this.output = output;
@@ -41,6 +46,8 @@ public class Runner
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#"))
             return !Done;
+        if (Echo)
+            output.WriteLine("> " + line);
         string[] parts = line.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
         string cmd = parts[0].ToLowerInvariant(), rest = parts.Length > 1 ? parts[1].Trim() : "";
         int frames = 1;
@@ -254,12 +261,23 @@ public class Runner
     {
         if (go.transform is RectTransform)
             return new Vector2(go.transform.position.x, go.transform.position.y);
-        Vector3 p = go.transform.position;
         BoxCollider box = go.GetComponent<BoxCollider>();
-        if (box != null)
-            p = go.transform.TransformPoint(box.center + new Vector3(0, box.size.y / 2, 0));
-        Vector3 s = scene.MainCamera.WorldToScreenPoint(p);
-        return new Vector2(s.x, s.y);
+        if (box == null)
+            return scene.MainCamera.WorldToScreenPoint(go.transform.position);
+        // The visible part of its top: the middle, or else towards the back where a raised tile in
+        // front does not hide it.
+        Vector2 first = new Vector2(0, 0);
+        float[] xs = { 0, 0, -0.35f, 0.35f, 0, -0.45f, 0.45f }, zs = { 0, 0.35f, 0.4f, 0.4f, 0.48f, 0.48f, 0.48f };
+        for (int i = 0; i < xs.Length; i++)
+        {
+            Vector3 top = go.transform.TransformPoint(box.center + new Vector3(box.size.x * xs[i], box.size.y / 2, box.size.z * zs[i]));
+            Vector2 p = scene.MainCamera.WorldToScreenPoint(top);
+            if (i == 0)
+                first = p;
+            if (Physics.Raycast(scene.MainCamera.ScreenPointToRay(p), out RaycastHit hit) && hit.transform == go.transform)
+                return p;
+        }
+        return first;
     }
 
     void Tap(string path)
@@ -268,7 +286,9 @@ public class Runner
         Vector2 p = ScreenPoint(go);
         if (scene.TouchInput.TouchLock)
             output.WriteLine("tap: touch is locked");
-        else if (Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit hit) && hit.transform != go.transform)
+        else if (!Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit hit))
+            output.WriteLine("tap: the touch at " + Fmt(p) + " reaches nothing" + (go.activeInHierarchy ? "" : " (" + path + " is not shown)"));
+        else if (hit.transform != go.transform)
             output.WriteLine("tap: the touch at " + Fmt(p) + " reaches " + PathOf(hit.transform) + ", not " + path);
         scene.TouchInput.Tap(p);
     }
@@ -440,7 +460,7 @@ public class Runner
             // The engine's own parts in a line; the game's (and outside code's) field by field.
             if (c.GetType().Namespace != null && c.GetType().Namespace.StartsWith("UnityEngine") && !(c is Animator))
             {
-                output.WriteLine("  " + c.GetType().Name + ": " + string.Join(", ", Fields(c)));
+                output.WriteLine("  " + c.GetType().Name + (c is Behaviour eb && !eb.enabled ? " (disabled): " : ": ") + string.Join(", ", Fields(c)));
                 continue;
             }
             output.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled):" : ":"));
