@@ -190,6 +190,9 @@ public class Runner
     {
         if (!c.gameObject.activeInHierarchy)
             throw new ArgumentException("'" + path + "' is not shown");
+        Vector3 p = c.transform.position;
+        if (c.transform is RectTransform && c.transform.root.GetComponent<Canvas>() is Canvas cv && cv.worldCamera != Camera.main && (p.x < -1 || p.x > 641 || p.y < -1 || p.y > 961))
+            throw new ArgumentException("'" + path + "' is off the screen now, at " + Fmt(p));
         for (Transform t = c.transform; t != null; t = t.parent)
         {
             CanvasGroup g = t.GetComponent<CanvasGroup>();
@@ -307,6 +310,7 @@ public class Runner
             throw new ArgumentException("'" + name + "' is not a UI object");
         if (!dp.gameObject.activeInHierarchy)
             throw new ArgumentException("the game screen (CVS_UI) is not shown");
+        Reachable(rt, name);
         return rt;
     }
 
