@@ -49,8 +49,9 @@ public class MN_ObjectPool : Singleton<MN_ObjectPool>
     public void PushToPool(string name, GameObject obj, Transform parent = null)
     {
         obj.SetActive(false);
-        if (parent != null)
-            obj.transform.SetParent(parent);
+        // Without a parent it comes back under the pool, so it no longer counts as its last
+        // parent's child.
+        obj.transform.SetParent(parent != null ? parent : transform);
 
         Stack<GameObject> pool;
         if (!pools.TryGetValue(name, out pool))

@@ -257,10 +257,13 @@ namespace UnityEngine
 
     public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        public readonly string className;
 
-        // There is no Java runtime here: no static field has a value.
-        public T GetStatic<T>(string fieldName) => default;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+
+        // There is no Java runtime here: an object field holds a stand-in object of that name.
+        public T GetStatic<T>(string fieldName) =>
+            typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default;
     }
 
     public class AndroidJavaClass : AndroidJavaObject
