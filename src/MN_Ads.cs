@@ -3,30 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Rewarded ads: a fully watched ad gives the reward of CVS_UI and closes the ad panel.
 /// </summary>
-public class MN_Ads : MonoBehaviour
+public class MN_Ads : Singleton<MN_Ads>
 {
-    private static MN_Ads instance;
-
-    public static MN_Ads Instance
-    {
-        get
-        {
-            if (!instance)
-            {
-                instance = FindObjectOfType(typeof(MN_Ads)) as MN_Ads;
-                if (!instance)
-                {
-                    GameObject _object = new GameObject();
-                    _object.name = "[MN_Ads]";
-
-                    DontDestroyOnLoad(_object);
-
-                    instance = _object.AddComponent(typeof(MN_Ads)) as MN_Ads;
-                }
-            }
-            return instance;
-        }
-    }
 
     public void Init()
     {

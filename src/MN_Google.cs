@@ -3,30 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Player sign-in through the platform's sign-in service.
 /// </summary>
-public class MN_Google : MonoBehaviour
+public class MN_Google : Singleton<MN_Google>
 {
-    private static MN_Google instance;
-
-    public static MN_Google Instance
-    {
-        get
-        {
-            if (!instance)
-            {
-                instance = FindObjectOfType(typeof(MN_Google)) as MN_Google;
-                if (!instance)
-                {
-                    GameObject _object = new GameObject();
-                    _object.name = "[MN_Google]";
-
-                    DontDestroyOnLoad(_object);
-
-                    instance = _object.AddComponent(typeof(MN_Google)) as MN_Google;
-                }
-            }
-            return instance;
-        }
-    }
 
     public void InitializeGPGS()
     {

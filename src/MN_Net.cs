@@ -6,32 +6,10 @@ using UnityEngine;
 /// Posts forms to the game server. ServerUrl (set by the host) replaces the scheme and host of
 /// every URL; when it is empty the server counts as unreachable and the game runs offline.
 /// </summary>
-public class MN_Net : MonoBehaviour
+public class MN_Net : Singleton<MN_Net>
 {
-    private static MN_Net instance;
     public string ServerUrl;
     private int requests;
-
-    public static MN_Net Instance
-    {
-        get
-        {
-            if (!instance)
-            {
-                instance = FindObjectOfType(typeof(MN_Net)) as MN_Net;
-                if (!instance)
-                {
-                    GameObject _object = new GameObject();
-                    _object.name = "[MN_Net]";
-
-                    DontDestroyOnLoad(_object);
-
-                    instance = _object.AddComponent(typeof(MN_Net)) as MN_Net;
-                }
-            }
-            return instance;
-        }
-    }
 
     /// <summary>
     /// The server can be reached.
