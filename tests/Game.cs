@@ -85,7 +85,7 @@ public sealed class Game : IDisposable
         foreach (string l in lines)
             R.Run(l);
         string said = log.ToString().Substring(start);
-        Assert.DoesNotContain("error:", said);
+        Assert.False(said.Contains("error:"), said);
         return said;
     }
 
@@ -144,6 +144,7 @@ public sealed class Game : IDisposable
         else
             Wait(5);
         Run("click CVS_MapSelect/BTN_Play");
+        Wait(1);
     }
 
     public void Wave() => Run("call CVS_UI.OnClickEnemyCreate");
