@@ -366,7 +366,7 @@ public class RuleTests
         g.Wait(5);
         List<Enemy> es = g.D._enemyList.Select(e => e.GetComponent<Enemy>()).ToList();
         Assert.Equal(8, es.Count);
-        es[3].Thunder(7, 0, new List<GameObject> { es[3].gameObject });
+        es[0].Thunder(7, 0, new List<GameObject> { es[0].gameObject });
         g.Wait(0.5f);
         Assert.Equal(5, es.Count(e => e._hp == e._hp_ - 7));
         Assert.Equal(3, es.Count(e => e._hp == e._hp_));
