@@ -186,25 +186,27 @@ public partial class Scene
     }
 
     /// <summary>
-    /// One attack effect per type: the projectile (Fire) with its shot; the thunder one also
-    /// flashes a light that fades.
+    /// One attack effect per type: the projectile (Fire) with its shot; the thunder one a light
+    /// that fades.
     /// </summary>
     static GameObject MakeAttackEffect(eParticle_Type type)
     {
         GameObject go = GameObject.CreatePrefab("Atk_" + type);
         go.AddComponent<ParticleSystem>();
+        if (type == eParticle_Type.White)
+        {
+            // The thunder strikes where it is put, no projectile: only its light, which fades.
+            GameObject light = Part("Light", go, Vector3.zero);
+            light.AddComponent<Light>().intensity = 2f;
+            light.AddComponent<SciFiLightFade>();
+            return go;
+        }
         Fire fire = go.AddComponent<Fire>();
         fire._type = type;
         GameObject shot = Part("Shot", go, Vector3.zero);
         shot.AddComponent<ParticleSystem>();
         shot.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
         fire._shot = shot;
-        if (type == eParticle_Type.White)
-        {
-            GameObject light = Part("Light", go, Vector3.zero);
-            light.AddComponent<Light>().intensity = 2f;
-            light.AddComponent<SciFiLightFade>();
-        }
         return go;
     }
 

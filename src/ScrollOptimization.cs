@@ -24,7 +24,8 @@ public class ScrollOptimization : MonoBehaviour
         {
             GameObject cell = Instantiate(cellPrefab) as GameObject;
             cell.name = i.ToString();
-            cell.transform.SetParent(content != null ? content : transform);
+            // Placed in the content as the prefab stands, not where the prefab lies in the world.
+            cell.transform.SetParent(content != null ? content : transform, false);
             cell.SetActive(true);
             cellList.Add(cell);
 

@@ -190,7 +190,7 @@ public class MapJobs
         Assert.True(g.D._enemyList.Single().GetComponent<Animation>().isPlaying);
         // The thunder effect's light fades and goes.
         GameObject thunder = MN_ObjectPool.Instance.PopFromPool(g.D.ReplaceParticleType(eParticle_Type.White));
-        Light li = thunder.transform.GetChild(1).GetComponent<Light>();
+        Light li = thunder.transform.GetChild(0).GetComponent<Light>();
         float i0 = li.intensity;
         g.Run("wait 0.05");
         Assert.True(li.intensity < i0);
