@@ -1,3 +1,4 @@
+// Stand-in for the engine's prefab assets: the game's prefabs and pools built in code, with blank art.
 using SciFiArsenal;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,3 +1,4 @@
+// Stand-in for the engine's player program (the start): builds the scene and runs typed commands, a frame each.
 using System;
 using System.Globalization;
 using System.IO;

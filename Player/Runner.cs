@@ -1,3 +1,4 @@
+// Stand-in for the engine's input and event system: typed commands become the clicks, edits and touches a player gives.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+// Stand-in for the engine's scene file: the game's scene built in code, with blank art.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

@@ -1,3 +1,4 @@
+// Stand-in for the engine's editor-made UI objects: small makers of UI parts for the scene built in code.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
