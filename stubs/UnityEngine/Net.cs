@@ -9,36 +9,28 @@ namespace UnityEngine
     public class WWWForm
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
     }
 
-    [Obsolete("Use UnityWebRequest, a fully featured replacement which is more efficient and has additional features")]
     public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         volatile bool finished;
-        string body = "", fail;
+        string body = "";
 
-        public WWW(string url) : this(url, null) { }
-
-        // POST with the url-encoded form when there is one, GET otherwise.
+        // POST with the url-encoded form; a failed request ends with no text.
         public WWW(string url, WWWForm form)
         {
             Task.Run(async () =>
             {
                 try
                 {
-                    using HttpResponseMessage r = form == null ? await client.GetAsync(url) : await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-                    string text = await r.Content.ReadAsStringAsync();
+                    using HttpResponseMessage r = await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
                     if (r.IsSuccessStatusCode)
-                        body = text;
-                    else
-                        fail = (int)r.StatusCode + " " + r.ReasonPhrase;
+                        body = await r.Content.ReadAsStringAsync();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    fail = e.Message;
                 }
                 finished = true;
             });
@@ -46,6 +38,5 @@ namespace UnityEngine
 
         public bool isDone => finished;
         public string text => finished ? body : "";
-        public string error => finished ? fail : null;
     }
 }
