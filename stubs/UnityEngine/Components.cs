@@ -7,12 +7,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        public Material() { }
-        public Material(Material source)
-        {
-            color = source.color;
-            name = source.name;
-        }
     }
 
     public class Sprite : Object { }
@@ -71,7 +65,7 @@ namespace UnityEngine
         public AudioClip lastPlayed;
 
         public void Play() => lastPlayed = clip;
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1) => lastPlayed = oneShot;
+        public void PlayOneShot(AudioClip oneShot) => lastPlayed = oneShot;
     }
 
     public class Animation : Behaviour
@@ -135,7 +129,7 @@ namespace UnityEngine
                 if (e.left >= 0 && (e.left -= Time.deltaTime * speed) <= 1e-5f)
                 {
                     e.left = GetBool(e.parameter) ? e.left + e.seconds : -1;
-                    SendMessage(e.method);
+                    gameObject.SendMessage(e.method);
                 }
         }
 
@@ -259,7 +253,7 @@ namespace UnityEngine
     {
         public readonly string className;
 
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public AndroidJavaObject(string className) { this.className = className; }
 
         // There is no Java runtime here: an object field holds a stand-in object of that name.
         public T GetStatic<T>(string fieldName) =>

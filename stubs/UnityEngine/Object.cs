@@ -122,13 +122,13 @@ namespace UnityEngine
                 PlayerLoop.behaviours.Add(m);
         }
 
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName)
         {
             if (!activeInHierarchy)
                 return;
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour m && !m.destroyed)
-                    m.Call(methodName, value);
+                    m.Call(methodName);
         }
     }
 
@@ -141,7 +141,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => gameObject.tag == t;
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -164,28 +163,27 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, live, started;
-        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo Find(Type type, string name, int args)
+        internal static MethodInfo Find(Type type, string name)
         {
-            if (methods.TryGetValue((type, name, args), out MethodInfo mi))
+            if (methods.TryGetValue((type, name), out MethodInfo mi))
                 return mi;
             for (Type t = type; t != null && mi == null; t = t.BaseType)
                 mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args);
-            return methods[(type, name, args)] = mi;
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+            return methods[(type, name)] = mi;
         }
 
-        // Calls a method found by name (public or private), as the engine does for messages; logs what it throws.
-        internal object Call(string name, object value = null)
+        // Calls a method without parameters found by name (public or private), as the engine does for messages; logs what it throws.
+        internal object Call(string name)
         {
-            MethodInfo mi = value != null ? Find(GetType(), name, 1) : null;
-            mi ??= Find(GetType(), name, 0);
+            MethodInfo mi = Find(GetType(), name);
             if (mi == null)
                 return null;
             try
             {
-                return mi.Invoke(this, mi.GetParameters().Length == 1 ? new[] { value } : null);
+                return mi.Invoke(this, null);
             }
             catch (TargetInvocationException e)
             {
@@ -264,11 +262,7 @@ namespace UnityEngine
 
         internal static T Make<T>(T original, Action<GameObject> place) where T : Object
         {
-            if (!original)
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null)
-                return (T)CopyAsset(original);
+            GameObject src = original as GameObject ?? ((Component)(Object)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             bool wasLoading = PlayerLoop.loading;
             PlayerLoop.loading = true;
@@ -288,15 +282,6 @@ namespace UnityEngine
             }
             root.Refresh();
             return (T)map[original];
-        }
-
-        static Object CopyAsset(Object original)
-        {
-            Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            foreach (FieldInfo f in original.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                f.SetValue(copy, f.GetValue(original));
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
 
         static GameObject MakeTree(GameObject src, Transform parent, Dictionary<Object, Object> map)

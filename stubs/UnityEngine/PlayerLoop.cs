@@ -43,8 +43,7 @@ namespace UnityEngine
         public static void Tick()
         {
             frame++;
-            Time.unscaledDeltaTime = 1f / 30f;
-            Time.deltaTime = Time.unscaledDeltaTime * Time.timeScale;
+            Time.deltaTime = Time.timeScale / 30f;
             Time.time += Time.deltaTime;
             Input.NextFrame();
             behaviours.RemoveAll(b => b.destroyed);
@@ -56,7 +55,7 @@ namespace UnityEngine
                         b.StartCoroutine(e);
                 }
             foreach (MonoBehaviour b in behaviours.ToArray())
-                if (b.live && b.started && !b.destroyed && MonoBehaviour.Find(b.GetType(), "Update", 0) != null)
+                if (b.live && b.started && !b.destroyed && MonoBehaviour.Find(b.GetType(), "Update") != null)
                     b.Call("Update");
             foreach (var inv in invokes.Where(i => i.due <= Time.time).OrderBy(i => i.due).ToArray())
             {
@@ -142,7 +141,7 @@ namespace UnityEngine
             loading = false;
             Quit = false;
             frame = 0;
-            Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.time = Time.deltaTime = 0;
             Time.timeScale = 1;
             Input.Clear();
             PlayerPrefs.Unload();
@@ -152,7 +151,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime, unscaledDeltaTime;
+        public static float time, deltaTime;
         public static float timeScale = 1;
     }
 
@@ -233,10 +232,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        Escape = 27, K = 107
     }
 
     public static class Input
@@ -352,7 +348,7 @@ namespace UnityEngine
         }
     }
 
-    // Loads from <app folder>/Resources: a TextAsset from <path>.xml or .txt, an AudioClip from <path>.wav.
+    // Loads from <app folder>/Resources: a TextAsset from <path>.xml, an AudioClip from <path>.wav.
     public static class Resources
     {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
@@ -361,10 +357,8 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
-                foreach (string ext in new[] { ".xml", ".txt" })
-                    if (File.Exists(baseName + ext))
-                        return (T)Cached(baseName + ext, () => new TextAsset(File.ReadAllText(baseName + ext)));
+            if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && File.Exists(baseName + ".xml"))
+                return (T)Cached(baseName + ".xml", () => new TextAsset(File.ReadAllText(baseName + ".xml")));
             if (typeof(T).IsAssignableFrom(typeof(AudioClip)) && File.Exists(baseName + ".wav"))
                 return (T)Cached(baseName + ".wav", () => new AudioClip());
             return null;

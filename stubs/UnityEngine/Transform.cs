@@ -27,7 +27,6 @@ namespace UnityEngine
             get => parentT == null ? localRotation : parentT.rotation * localRotation;
             set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 
         public Vector3 TransformPoint(Vector3 p)
@@ -94,14 +93,7 @@ namespace UnityEngine
             else
                 rotation = q * rotation;
         }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-                localRotation = localRotation * q;
-            else
-                rotation = q * rotation;
-        }
+        public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 
         // AddComponent<RectTransform>: the object's Transform is replaced by a RectTransform in its place.
         internal RectTransform ReplaceWithRect()
