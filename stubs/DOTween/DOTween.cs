@@ -33,14 +33,7 @@ namespace DG.Tweening
     public enum Ease
     {
         Unset,
-        Linear,
-        OutQuad
-    }
-
-    public enum LoopType
-    {
-        Restart,
-        Yoyo
+        Linear
     }
 
     public abstract class Tween
@@ -48,7 +41,6 @@ namespace DG.Tweening
         internal object id;
         internal float duration, elapsed;
         internal int loops = 1, doneLoops;
-        internal LoopType loopType;
         internal Ease ease;
         internal bool started, active = true;
         internal TweenCallback onComplete, onStepComplete;
@@ -80,11 +72,6 @@ namespace DG.Tweening
             }
         }
 
-        bool Backward()
-        {
-            return loopType == LoopType.Yoyo && doneLoops % 2 == 1;
-        }
-
         // Ends one loop; true when that was the last.
         bool EndLoop()
         {
@@ -106,15 +93,14 @@ namespace DG.Tweening
             {
                 if (elapsed < duration)
                 {
-                    Render(Backward() ? duration - elapsed : elapsed);
+                    Render(elapsed);
                     return;
                 }
-                Render(Backward() ? 0 : duration);
+                Render(duration);
                 if (EndLoop())
                     return;
                 elapsed -= duration;
-                if (loopType == LoopType.Restart)
-                    Rewind();
+                Rewind();
                 if (duration <= 0)
                     return;
             }
@@ -126,7 +112,7 @@ namespace DG.Tweening
                 return;
             Start();
             doneLoops = loops - 1;
-            Render(Backward() ? 0 : duration);
+            Render(duration);
             EndLoop();
         }
     }

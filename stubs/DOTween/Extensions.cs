@@ -19,10 +19,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            t.loops = loops == 0 ? 1 : loops;
-            t.loopType = loopType;
+            t.loops = loops;
             return t;
         }
 
@@ -79,23 +78,23 @@ namespace DG.Tweening
             return Axis(t, endValue, duration, () => t.localScale.x, x => t.localScale = new Vector3(x, t.localScale.y, t.localScale.z));
         }
 
-        public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveX(this Transform t, float endValue, float duration)
         {
             return Axis(t, endValue, duration, () => t.position.x, x => t.position = new Vector3(x, t.position.y, t.position.z));
         }
 
-        public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveY(this Transform t, float endValue, float duration)
         {
             return Axis(t, endValue, duration, () => t.position.y, y => t.position = new Vector3(t.position.x, y, t.position.z));
         }
 
-        public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration)
         {
             return Axis(t, endValue, duration, () => t.localPosition.y, y => t.localPosition = new Vector3(t.localPosition.x, y, t.localPosition.z));
         }
 
         // Moves to the end point while making numJumps vertical hops of jumpPower height on the way.
-        public static Tweener DOLocalJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
+        public static Tweener DOLocalJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration)
         {
             return Vector(t, duration, () =>
             {
