@@ -10,6 +10,6 @@ public static class AdNetwork
 
     public static void ShowRewarded(Action<bool> onFinished)
     {
-        onFinished?.Invoke(true);
+        onFinished(true);
     }
 }

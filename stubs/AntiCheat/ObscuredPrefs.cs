@@ -19,10 +19,5 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         {
             return PlayerPrefs.GetFloat(key, defaultValue);
         }
-
-        public static void SetFloat(string key, float value)
-        {
-            PlayerPrefs.SetFloat(key, value);
-        }
     }
 }

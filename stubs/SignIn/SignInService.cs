@@ -3,15 +3,13 @@ using System;
 
 public static class SignInService
 {
-    public static bool IsSignedIn { get; private set; }
-
+    // Nothing to set up: there is no account service here.
     public static void Initialize()
     {
-        IsSignedIn = false;
     }
 
     public static void Authenticate(Action<bool> onDone)
     {
-        onDone?.Invoke(IsSignedIn);
+        onDone(false);
     }
 }

@@ -4,16 +4,14 @@ using UnityEngine;
 public class HCamera : MonoBehaviour
 {
     public static HCamera Instance;
-    public bool DraggingSceneObject;
 
     void Awake()
     {
         Instance = this;
     }
 
-    // A scene object is being dragged, so the camera must not pan with this touch.
+    // A scene object is being dragged, so the camera must not pan with this touch; this camera never pans.
     public void OnDragSceneObject()
     {
-        DraggingSceneObject = true;
     }
 }
