@@ -165,7 +165,7 @@ namespace UnityEngine
         internal bool awoken, live, started;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo Find(Type type, string name)
+        static MethodInfo Find(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out MethodInfo mi))
                 return mi;

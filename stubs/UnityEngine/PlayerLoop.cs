@@ -55,7 +55,7 @@ namespace UnityEngine
                         b.StartCoroutine(e);
                 }
             foreach (MonoBehaviour b in behaviours.ToArray())
-                if (b.live && b.started && !b.destroyed && MonoBehaviour.Find(b.GetType(), "Update") != null)
+                if (b.live && b.started && !b.destroyed)
                     b.Call("Update");
             foreach (var inv in invokes.Where(i => i.due <= Time.time).OrderBy(i => i.due).ToArray())
             {
