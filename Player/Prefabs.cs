@@ -18,11 +18,6 @@ public partial class Scene
         Pool.PoolList.Add(new PoolInfo { name = name, prefab = prefab });
     }
 
-    static GameObject Part(string name, GameObject parent, Vector3 localPos)
-    {
-        return Ui.Go(name, parent.transform, localPos);
-    }
-
     static GameObject UiPrefab(string name, float w, float h)
     {
         GameObject go = GameObject.CreatePrefab(name);
@@ -105,16 +100,16 @@ public partial class Scene
         e._no = no;
         e._speed = 1.5f;
         e._ani = go.AddComponent<Animator>();
-        e._mesh = Part("Body", go, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+        e._mesh = Ui.Go("Body", go.transform, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
         e._mesh.material = Res.EnemyMaterialList[0];
-        GameObject bar = Part("HpBar", go, new Vector3(0, 1.2f, 0));
+        GameObject bar = Ui.Go("HpBar", go.transform, new Vector3(0, 1.2f, 0));
         bar.transform.localScale = new Vector3(1f, 0.1f, 0.1f);
         e._hpRender = bar.AddComponent<MeshRenderer>();
         e._hpRender.material = hpColors[2];
         e._colorList = hpColors;
-        e.ShieldEffect = Part("ShieldEffect", go, Vector3.zero);
-        e.SlowEffect = Part("SlowEffect", go, Vector3.zero);
-        e.Skill3Effect = Part("Skill3Effect", go, Vector3.zero);
+        e.ShieldEffect = Ui.Go("ShieldEffect", go.transform, Vector3.zero);
+        e.SlowEffect = Ui.Go("SlowEffect", go.transform, Vector3.zero);
+        e.Skill3Effect = Ui.Go("Skill3Effect", go.transform, Vector3.zero);
         e.ShieldEffect.SetActive(false);
         e.SlowEffect.SetActive(false);
         e.Skill3Effect.SetActive(false);
@@ -146,9 +141,9 @@ public partial class Scene
 
         AtkParticle atk = d._atkParticle = go.AddComponent<AtkParticle>();
         atk._dragon = d;
-        atk._firePoint = Part("FirePoint", go, new Vector3(0, 1f, 0.5f)).transform;
+        atk._firePoint = Ui.Go("FirePoint", go.transform, new Vector3(0, 1f, 0.5f)).transform;
         atk._fireList = FireList;
-        atk._yellowParticle = Part("Beam", go, new Vector3(0, 1f, 0.5f)).AddComponent<particleAttractorLinear>();
+        atk._yellowParticle = Ui.Go("Beam", go.transform, new Vector3(0, 1f, 0.5f)).AddComponent<particleAttractorLinear>();
         return go;
     }
 
@@ -197,14 +192,14 @@ public partial class Scene
         if (type == eParticle_Type.White)
         {
             // The thunder strikes where it is put, no projectile: only its light, which fades.
-            GameObject light = Part("Light", go, Vector3.zero);
+            GameObject light = Ui.Go("Light", go.transform, Vector3.zero);
             light.AddComponent<Light>().intensity = 2f;
             light.AddComponent<SciFiLightFade>();
             return go;
         }
         Fire fire = go.AddComponent<Fire>();
         fire._type = type;
-        GameObject shot = Part("Shot", go, Vector3.zero);
+        GameObject shot = Ui.Go("Shot", go.transform, Vector3.zero);
         shot.AddComponent<ParticleSystem>();
         shot.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
         fire._shot = shot;

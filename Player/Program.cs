@@ -1,6 +1,5 @@
 // Stand-in for the engine's player program (the start): builds the scene and runs typed commands, a frame each.
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -12,8 +11,6 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         string server = null, data = "save", script = null;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
