@@ -40,13 +40,13 @@ public class Runner
     }
 
     /// <summary>
-    /// Runs one command line; false once the Player should end.
+    /// Runs one command line.
     /// </summary>
-    public bool Run(string line)
+    public void Run(string line)
     {
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#"))
-            return !Done;
+            return;
         if (Echo)
             output.WriteLine("> " + line);
         string[] parts = line.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -67,7 +67,7 @@ public class Runner
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
                 case "wait": frames = (int)Math.Round(float.Parse(rest, CultureInfo.InvariantCulture) * Fps); break;
                 case "show": Show(rest); break;
-                case "quit": Done = true; return false;
+                case "quit": Done = true; return;
                 default: throw new ArgumentException("unknown command '" + cmd + "' (call, click, type, toggle, slide, tap, press, drag, key, wait, show, quit)");
             }
         }
@@ -82,7 +82,6 @@ public class Runner
             Frame();
         if (PlayerLoop.Quit)
             Done = true;
-        return !Done;
     }
 
     static string Where(Exception e)
@@ -99,7 +98,7 @@ public class Runner
     /// </summary>
     public void Frame()
     {
-        if (scene.Net && scene.Net._ing)
+        if (scene.Net._ing)
             System.Threading.Thread.Sleep(1000 / Fps);
         PlayerLoop.Tick();
         WatchToasts();
@@ -107,8 +106,6 @@ public class Runner
 
     void WatchToasts()
     {
-        if (!scene.Layer)
-            return;
         List<CVS_Toast> now = scene.Layer.ToastList.ToList();
         foreach (CVS_Toast t in now)
             if (toastsSeen.Add(t))
@@ -308,7 +305,7 @@ public class Runner
     {
         DragPick dp = scene.DragPick;
         RectTransform rt = dp._pickList.FirstOrDefault(r => r.name == name)
-            ?? dp._Cell_Skill.Where(c => c != null && c.name == name).Select(c => (RectTransform)c.transform).FirstOrDefault();
+            ?? dp._Cell_Skill.Where(c => c.name == name).Select(c => (RectTransform)c.transform).FirstOrDefault();
         if (rt == null)
             rt = Find(name).transform as RectTransform;
         if (rt == null)
