@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Xml;
+using obsavia;
 using BitBenderGames;
 using cakeslice;
 using SciFiArsenal;
@@ -25,6 +25,7 @@ public partial class Scene
     public MN_Res Res;
     public MN_ObjectPool Pool;
     public MN_Xml Xml;
+    public MN_Cfg Cfg;
     public MN_Touch Touch;
     public MN_Net Net;
     public HTouchInputController TouchInput;
@@ -174,7 +175,7 @@ public partial class Scene
         TouchInput = touch.AddComponent<HTouchInputController>();
         Net = Root("MN_Net").AddComponent<MN_Net>();
         Net.ServerUrl = serverUrl;
-        Root("MN_Cfg").AddComponent<MN_Cfg>();
+        Cfg = Root("MN_Cfg").AddComponent<MN_Cfg>();
     }
 
     /// <summary>
@@ -195,29 +196,22 @@ public partial class Scene
     }
 
     /// <summary>
-    /// One tile per CfgField row, named by its number, at its place.
+    /// One tile per CfgField row (as the game's reader reads them), named by its number, at its place.
     /// </summary>
     void MakeField()
     {
         DragonGrounds = Root("DragonGrounds").transform;
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(Resources.Load<TextAsset>("CfgField").text);
-        foreach (XmlNode node in doc["rows"].ChildNodes)
+        Xml.CfgFieldRead();
+        foreach (CfgField row in Cfg.FieldDict.Values)
         {
-            XmlElement row = node as XmlElement;
-            if (row == null)
-                continue;
-            int no = int.Parse(row.GetAttribute("No"), CultureInfo.InvariantCulture);
-            Vector3 pos = new Vector3(float.Parse(row.GetAttribute("X"), CultureInfo.InvariantCulture),
-                float.Parse(row.GetAttribute("Y"), CultureInfo.InvariantCulture), float.Parse(row.GetAttribute("Z"), CultureInfo.InvariantCulture));
-
-            GameObject tile = Ui.Go(no.ToString(), DragonGrounds, pos);
+            int no = row.No;
+            GameObject tile = Ui.Go(no.ToString(), DragonGrounds, row.Pos);
             tile.tag = "DragonGrounds";
             tile.AddComponent<MeshRenderer>().material = Res.TileMaterialList[0];
             // The tile's top is 0.6 above its centre, where dragons stand (PosYNo * 0.2).
             tile.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 2f);
             FieldController fc = tile.AddComponent<FieldController>();
-            fc.Field = new Field { CfgFieldNo = no, TileNo = int.Parse(row.GetAttribute("TileNo"), CultureInfo.InvariantCulture) };
+            fc.Field = new Field { CfgFieldNo = no, TileNo = row.TileNo };
             tile.AddComponent<DragonGround>();
             tile.AddComponent<Outline>().enabled = false;
             tile.AddComponent<cakeslice.Toggle>();
