@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class MN_Ads : Singleton<MN_Ads>
 {
-
     public void Init()
     {
         AdNetwork.Initialize();

@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class MN_Google : Singleton<MN_Google>
 {
-
     public void InitializeGPGS()
     {
         SignInService.Initialize();
