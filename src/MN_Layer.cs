@@ -25,7 +25,7 @@ public class MN_Layer : Singleton<MN_Layer>
     /// Toasts now showing, oldest first; each removes itself when it starts to close.
     /// </summary>
     public List<CVS_Toast> ToastList = new List<CVS_Toast>();
-    public float ToastGap = 80f;
+    const float TOAST_GAP = 80f;
 
     public event Action OnClickBack;
 
@@ -42,7 +42,7 @@ public class MN_Layer : Singleton<MN_Layer>
         GameObject go = MN_ObjectPool.Instance.PopFromPool("CVS_Toast");
         CVS_Toast toast = go.GetComponent<CVS_Toast>();
         // A new toast sits one gap above each toast still showing.
-        go.transform.localPosition = new Vector3(0, ToastList.Count * ToastGap, 0);
+        go.transform.localPosition = new Vector3(0, ToastList.Count * TOAST_GAP, 0);
         ToastList.Add(toast);
         toast.MakeToast(msg);
     }

@@ -7,8 +7,8 @@ using UnityEngine;
 /// </summary>
 public class Mana : MonoBehaviour
 {
-    public int _mana = 10;
-    public float _riseTime = 2f;
+    const int MANA = 10;
+    const float RISE_TIME = 2f;
 
     public void Init()
     {
@@ -16,9 +16,9 @@ public class Mana : MonoBehaviour
         Transform tile = grounds.GetChild(Random.Range(0, grounds.childCount));
         transform.position = new Vector3(tile.position.x, 1f, tile.position.z);
 
-        transform.DOMoveY(3f, _riseTime).OnComplete(() =>
+        transform.DOMoveY(3f, RISE_TIME).OnComplete(() =>
         {
-            MN_Data.Instance.SetMana(_mana);
+            MN_Data.Instance.SetMana(MANA);
             MN_ObjectPool.Instance.PushToPool("Mana", gameObject);
         });
     }

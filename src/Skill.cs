@@ -10,7 +10,7 @@ using UnityEngine;
 public class Skill : MonoBehaviour
 {
     public int _no = 1;
-    public float _range = 3f;
+    const float RANGE = 3f;
 
     public void OnSkill()
     {
@@ -20,7 +20,7 @@ public class Skill : MonoBehaviour
         foreach (GameObject item in MN_Data.Instance._enemyList)
         {
             Vector3 pos = item.transform.position;
-            if (Vector3.Distance(new Vector3(pos.x, center.y, pos.z), center) > _range)
+            if (Vector3.Distance(new Vector3(pos.x, center.y, pos.z), center) > RANGE)
                 continue;
 
             Enemy enemy = item.GetComponent<Enemy>();
