@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using obsavia;
 using BitBenderGames;
 using cakeslice;
 using SciFiArsenal;
@@ -202,7 +201,7 @@ public partial class Scene
     {
         DragonGrounds = Root("DragonGrounds").transform;
         Xml.CfgFieldRead();
-        foreach (CfgField row in Cfg.FieldDict.Values)
+        foreach (var row in Cfg.FieldDict.Values)
         {
             int no = row.No;
             GameObject tile = Ui.Go(no.ToString(), DragonGrounds, row.Pos);
