@@ -34,7 +34,10 @@ public class MN_ObjectPool : Singleton<MN_ObjectPool>
 
         if (obj == null)
         {
-            obj = Instantiate(PoolList.Find(p => p.name == name).prefab);
+            PoolInfo info = PoolList.Find(p => p.name == name);
+            if (info == null)
+                throw new ArgumentException("No pool named " + name);
+            obj = Instantiate(info.prefab);
         }
 
         if (parent != null)
