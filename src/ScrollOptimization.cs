@@ -25,14 +25,12 @@ public class ScrollOptimization : MonoBehaviour
             GameObject cell = Instantiate(cellPrefab) as GameObject;
             cell.name = i.ToString();
             // Placed in the content as the prefab stands, not where the prefab lies in the world.
-            cell.transform.SetParent(content != null ? content : transform, false);
+            cell.transform.SetParent(content, false);
             cell.SetActive(true);
             cellList.Add(cell);
 
             int idx = i;
-            Button button = cell.GetComponent<Button>();
-            if (button != null)
-                button.onClick.AddListener(() => onClickCell.Invoke(cell, idx));
+            cell.GetComponent<Button>().onClick.AddListener(() => onClickCell.Invoke(cell, idx));
 
             onMakeCell.Invoke(cell, idx);
         }
@@ -42,8 +40,6 @@ public class ScrollOptimization : MonoBehaviour
     {
         foreach (GameObject cell in cellList)
         {
-            if (cell == null)
-                continue;
             // Taken out of the content at once, as Destroy may wait for the end of the frame.
             cell.SetActive(false);
             cell.transform.SetParent(null);
