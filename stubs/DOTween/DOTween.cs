@@ -280,13 +280,19 @@ namespace DG.Tweening
             return Add(new TweenerCore<T1, T2, TO> { target = target, duration = duration, maker = maker });
         }
 
+        // A float going from the getter's value when the tween starts to the end value.
+        internal static Func<Action<float>> FloatTo(Func<float> get, Action<float> set, float endValue)
+        {
+            return () =>
+            {
+                float start = get();
+                return e => set(start + (endValue - start) * e);
+            };
+        }
+
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Make<float, float, FloatOptions>(null, duration, () =>
-            {
-                float start = getter();
-                return e => setter(start + (endValue - start) * e);
-            });
+            return Make<float, float, FloatOptions>(null, duration, FloatTo(() => getter(), x => setter(x), endValue));
         }
 
         public static Sequence Sequence()

@@ -57,11 +57,7 @@ namespace DG.Tweening
 
         static Tweener Axis(Transform t, float endValue, float duration, Func<float> get, Action<float> set)
         {
-            return Vector(t, duration, () =>
-            {
-                float start = get();
-                return e => set(start + (endValue - start) * e);
-            });
+            return Vector(t, duration, DOTween.FloatTo(get, set, endValue));
         }
 
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration)
