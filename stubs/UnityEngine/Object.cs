@@ -29,7 +29,7 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in GameObject.all.ToArray())
-                if (go.activeInHierarchy && !go.destroyed)
+                if (go.activeInHierarchy)
                     foreach (Component c in go.components)
                         if (type.IsInstanceOfType(c) && !c.destroyed)
                             return c;
@@ -201,7 +201,7 @@ namespace UnityEngine
                 awoken = true;
                 Call("Awake");
             }
-            bool want = enabled && gameObject.activeInHierarchy && !destroyed;
+            bool want = enabled && gameObject.activeInHierarchy;
             if (want && !live)
             {
                 live = true;
