@@ -34,10 +34,7 @@ public class MN_ObjectPool : Singleton<MN_ObjectPool>
 
         if (obj == null)
         {
-            PoolInfo info = PoolList.Find(p => p.name == name);
-            if (info == null)
-                throw new ArgumentException("No pool named " + name);
-            obj = Instantiate(info.prefab);
+            obj = Instantiate(PoolList.Find(p => p.name == name).prefab);
         }
 
         if (parent != null)

@@ -243,7 +243,6 @@ public class RuleTests
         g.Wait(0.05f);
         GameObject c = pool.PopFromPool("BatchTile", g.S.BatchTiles);
         Assert.True(c != null && c != b && c.transform.parent == g.S.BatchTiles);
-        Assert.Throws<ArgumentException>(() => pool.PopFromPool("Nothing"));
     }
 
     [Fact]

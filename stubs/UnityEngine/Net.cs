@@ -12,6 +12,7 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
     }
 
+    [Obsolete("WWW is the engine's old web request; the game still uses it.")]
     public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
