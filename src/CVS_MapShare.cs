@@ -371,7 +371,9 @@ public class CVS_MapShare : MonoBehaviour
 
                     }
                    MN_Layer.Instance.CVS_MapSelect.RemoveAllTile();
-                    mapList[selectTab].Add(MN_Xml.Instance.LoadStringToXml(_info.mapData));
+                    Map _map = MN_Xml.Instance.LoadStringToXml(_info.mapData);
+                    _map._uuid = _info.mapId;
+                    mapList[selectTab].Add(_map);
                     mapInfoList[selectTab].Add(_info);
 
                     _mode = 1;

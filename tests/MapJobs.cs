@@ -86,6 +86,10 @@ public class MapJobs
     {
         string dir = Game.Seed();
         string path = Game.WriteMap(dir, "Mine.xml", "Mine", -1);
+        // A map without tile 40, so its tiles are not all of the field.
+        File.WriteAllText(path, File.ReadAllText(path).Replace("<tile no=\"40\" type=\"1\" elvt=\"1\" />", ""));
+        Func<string> road = () => string.Join(",", File.ReadAllLines(path).Where(l => l.Contains("tnoref")));
+        string before = road();
         using Game g = new Game(dir);
         g.Wait(5);
         g.Run("click CVS_MapSelect/BTN_Remove");
@@ -100,6 +104,7 @@ public class MapJobs
             "click CVS_MapEditor/PN_Desc/BTN_Next", "type CVS_MapEditor/PN_Name/IF_Name Mine2", "click CVS_MapEditor/PN_Name/BTN_Save");
         Assert.Single(Directory.GetFiles(Path.Combine(dir, "CustomMap")));
         Assert.Contains("<name>Mine2</name>", File.ReadAllText(path));
+        Assert.Equal(before, road());
         Assert.Equal(3, g.Cell("Mine2"));
         // Remove: a second tap within 4 s deletes.
         g.Select(3);

@@ -130,7 +130,8 @@ public class ServerJobs
     [Fact]
     public void J18_SharedMaps()
     {
-        using Server sv = new Server("{\"lastMap\":4,\"players\":[" + Ann + "],\"maps\":[{\"id\":4,\"uno\":1,\"nm\":\"Shared\",\"pc\":5,\"md\":\"" + Zip(Game.MapXml("Shared", -1)) + "\"}]}");
+        using Server sv = new Server("{\"lastMap\":4,\"players\":[" + Ann + "],\"maps\":[{\"id\":4,\"uno\":1,\"nm\":\"Shared\",\"pc\":5,\"md\":\"" + Zip(Game.MapXml("Shared", -1)) +
+            "\"}],\"scores\":[{\"uuid\":4,\"uno\":1,\"scr\":65}]}");
         using Game g = new Game(server: sv.Url);
         CVS_MapShare sh = g.S.MapShare;
         Func<string[]> cells = () => sh.scroll.cellList.Select(c => c.GetComponent<Cell_MapShare>())
@@ -147,7 +148,7 @@ public class ServerJobs
         g.Run("click CVS_MapShare/ScrollOpti/Content/0", "click CVS_MapShare/BTN_Rank");
         g.Net();
         Assert.Equal("Shared Ranking", g.S.Rank.TXT_Title.text);
-        Assert.True(g.S.Rank.TXT_Desc.activeSelf);
+        Assert.Equal("Ann", g.S.Rank.scrollOpti.cellList.Single().GetComponent<Cell_Rank>().TXT_Nick.text);
         g.Run("click CVS_Rank/BTN_Close");
         g.Run("type CVS_MapShare/IF_Search 77", "click CVS_MapShare/BTN_Search");
         g.Net();
@@ -156,7 +157,10 @@ public class ServerJobs
         g.Net();
         Assert.Equal(Game.T("serach_result"), sh._title.text);
         Assert.Equal(new[] { "4 Shared 6 Ann" }, cells());
-        g.Run("click CVS_MapShare/ScrollOpti/Content/0");
+        g.Run("click CVS_MapShare/ScrollOpti/Content/0", "click CVS_MapShare/BTN_Rank");
+        g.Net();
+        Assert.Equal("Ann", g.S.Rank.scrollOpti.cellList.Single().GetComponent<Cell_Rank>().TXT_Nick.text);
+        g.Run("click CVS_Rank/BTN_Close");
         g.Wait(5);
         Assert.Equal(g.S.Res.GetTileColor(3), g.Tile(73).GetComponent<MeshRenderer>().material.color);
         g.Run("click CVS_MapShare/BTN_Play");

@@ -47,6 +47,9 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            // The same parent changes nothing, not even the child's place among its siblings.
+            if (p == parentT)
+                return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             parentT?.children.Remove(this);
