@@ -188,19 +188,21 @@ public class Runner
     {
         if (!c.gameObject.activeInHierarchy)
             throw new ArgumentException("'" + path + "' is not shown");
-        Vector3 p = c.transform.position;
         // A list's cell a player scrolls into view; the rest must be on the screen.
         bool inList = false;
-        for (Transform t = c.transform; t != null; t = t.parent)
-            inList |= t.GetComponent<ScrollOptimization>() != null;
-        if (!inList && c.transform is RectTransform && c.transform.root.GetComponent<Canvas>() is Canvas cv && cv.worldCamera != Camera.main && (p.x < -1 || p.x > 641 || p.y < -1 || p.y > 961))
-            throw new ArgumentException("'" + path + "' is off the screen now, at " + Fmt(p));
+        Transform through = null;
         for (Transform t = c.transform; t != null; t = t.parent)
         {
+            inList |= t.GetComponent<ScrollOptimization>() != null;
             CanvasGroup g = t.GetComponent<CanvasGroup>();
-            if (g != null && !g.blocksRaycasts)
-                throw new ArgumentException("'" + path + "' does not take touches now (" + t.name + " lets them through)");
+            if (through == null && g != null && !g.blocksRaycasts)
+                through = t;
         }
+        Vector3 p = c.transform.position;
+        if (!inList && c.transform is RectTransform && c.transform.root.GetComponent<Canvas>() is Canvas cv && cv.worldCamera != Camera.main && (p.x < -1 || p.x > 641 || p.y < -1 || p.y > 961))
+            throw new ArgumentException("'" + path + "' is off the screen now, at " + Fmt(p));
+        if (through != null)
+            throw new ArgumentException("'" + path + "' does not take touches now (" + through.name + " lets them through)");
     }
 
     // ---- commands ----
