@@ -296,8 +296,7 @@ public class CVS_MapSelect : MonoBehaviour {
 
     public void Edit()
     {
-        // This branch is unreachable for normal indices, because -1 is the smallest value used.
-        if (selectCellIdx < -1)
+        if (selectCellIdx != -1 && selectCellIdx < MN_Data.Instance._baseMapCnt)
         {
             MN_Layer.Instance.ShowToast(MN_Data.Instance.GetLangText("map_base_desc"));
         }

@@ -23,7 +23,7 @@ public class CVS_Rank : MonoBehaviour
     public void OnCLickCloseBtn()
     {
         // 맵선택 팝업이 켜져있다면,
-        if (MN_Layer.Instance.CVS_MapSelect.gameObject.activeSelf)
+        if (MN_Layer.Instance.CVS_MapSelect.PN_MapSelect.activeSelf)
             MN_Layer.Instance.CVS_MapSelect.BackKey(true);
 
         gameObject.SetActive(false);

@@ -235,6 +235,7 @@ public class CVS_UI : MonoBehaviour
 			// A resumed endless run applies the sell-off unlocks silently, with no toast, to match
 			// its saved stage.
 			if (_stage >= 100) {
+				open30 = true;
 				OpenStage100 (false);
 			} else if (_stage >= 30 && _stage < 100) {
 				OpenStage30 (false);

@@ -83,6 +83,7 @@ public class P_MapEditor : MonoBehaviour {
 
 		selectIdx 			= 0;
 		_step 				= 0;
+		TXT_Step.text = string.Format( "{0}/3", _step + 1 );
 		UpdateStep( 0 );
 	}
 

@@ -67,6 +67,10 @@ public class RuleTests
             Assert.Null(g.On(73));
             Assert.Equal(2700, g.S.DragPick._needGold);
             Assert.DoesNotContain("toast:", g.Out);
+            // The stage-30 unlock counts as done too: a wave start keeps the price, with no toast.
+            g.Wave();
+            Assert.Equal(2700, g.S.DragPick._needGold);
+            Assert.DoesNotContain("toast: " + Game.T("sell_level1"), g.Out);
         }
     }
 
@@ -177,6 +181,10 @@ public class RuleTests
         using Game g = new Game(dir);
         P_MapEditor p = g.S.MapEditor.Presenter;
         g.Wait(5);
+        // A base map (0, selected at start) is not edited.
+        g.Run("click CVS_MapSelect/BTN_Edit");
+        g.Toast("map_base_desc");
+        Assert.False(g.S.MapEditor.gameObject.activeSelf);
         g.Run("click CVS_MapSelect/BTN_NewEdit");
         g.Wait(5);
         g.Run("call MN_Xml.SaveCustomField");
@@ -209,6 +217,10 @@ public class RuleTests
         Assert.Equal((12345, 123), (p.enemyInfoList[1]._gold, p.enemyInfoList[1]._hp));
         Assert.Equal(new Color(0, 0.7f, 1, 1), row._input_Gold.textComponent.color);
         Assert.Equal(Color.white, row._input_Hp.textComponent.color);
+        // Opened again, the editor is on step 1 and says so.
+        g.Run("click CVS_MapEditor/BTN_Close", "click CVS_MapSelect/BTN_NewEdit");
+        g.Wait(5);
+        Assert.Equal((0, "1/3"), (p._step, p.TXT_Step.text));
     }
 
     [Fact]

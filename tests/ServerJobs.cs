@@ -181,6 +181,9 @@ public class ServerJobs
         g.Run("click CVS_MapShare/BTN_Close");
         Assert.False(sh.gameObject.activeSelf);
         Assert.True(g.S.MapSelect.PN_MapSelect.activeSelf);
+        // The leaderboards closed above left the map list one back handler: Escape opens its exit panel.
+        g.Run("key Escape");
+        Assert.True(g.S.MapSelect.PN_Exit.activeSelf);
     }
 
     [Fact]
