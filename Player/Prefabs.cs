@@ -9,9 +9,9 @@ using UnityEngine.UI;
 public partial class Scene
 {
     static readonly eParticle_Type[] dragonTypes = { eParticle_Type.White, eParticle_Type.Red, eParticle_Type.Yello, eParticle_Type.Blue, eParticle_Type.Green };
-    // Base damage by tier, scaled by type (yellow hits every 0.15 s, red four times, white chains).
+    // Base damage by tier, scaled by type (yellow hits every 0.15 s, red four times, white chains, hidden all three).
     static readonly int[] tierDamage = { 40, 120, 360, 1080 };
-    static readonly float[] typeDamage = { 0.8f, 0.5f, 0.25f, 1f, 1.2f };
+    static readonly float[] typeDamage = { 0.8f, 0.5f, 0.25f, 1f, 1.2f, 0.25f };
 
     void PoolOf(string name, GameObject prefab)
     {
@@ -39,7 +39,8 @@ public partial class Scene
         {
             for (int k = 0; k < 5; k++)
             {
-                GameObject dragon = MakeDragon((tier - 1) * 5 + k + 1, tier, dragonTypes[k]);
+                // The last tier-4 dragon (20) is the hidden one.
+                GameObject dragon = MakeDragon((tier - 1) * 5 + k + 1, tier, tier == 4 && k == 4 ? eParticle_Type.Hidden : dragonTypes[k]);
                 (tier == 1 ? Data._dragon1List : tier == 2 ? Data._dragon2List : tier == 3 ? Data._dragon3List : Data._dragon4List).Add(dragon);
             }
         }
@@ -191,10 +192,10 @@ public partial class Scene
         go.AddComponent<ParticleSystem>();
         if (type == eParticle_Type.White)
         {
-            // The thunder strikes where it is put, no projectile: only its light, which fades.
-            GameObject light = Ui.Go("Light", go.transform, Vector3.zero);
-            light.AddComponent<Light>().intensity = 2f;
-            light.AddComponent<SciFiLightFade>();
+            // The thunder strikes where it is put, no projectile: only its light, which fades and
+            // takes the whole effect with it.
+            go.AddComponent<Light>().intensity = 2f;
+            go.AddComponent<SciFiLightFade>();
             return go;
         }
         Fire fire = go.AddComponent<Fire>();

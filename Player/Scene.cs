@@ -223,6 +223,8 @@ public partial class Scene
         GameObject arrow = Root("SelectArrow");
         arrow.AddComponent<MeshRenderer>().material = Ui.Mat("Arrow", 1f, 0.9f, 0.2f);
         arrow.AddComponent<Rotate>();
+        // At the bottom of its bob (CVS_UI's loop runs between 1.7 and 1.4 from here).
+        arrow.transform.position = new Vector3(0, 1.4f, 0);
         arrow.SetActive(false);
         SelectArrow = arrow.transform;
 
@@ -322,7 +324,7 @@ public partial class Scene
         view.ScrollOpti.onMakeCell.AddListener(ed.OnCellMake);
         view.ScrollOpti.onClickCell.AddListener(ed.OnClickCell);
 
-        p.TXT_Step = Ui.Label("TXT_Step", t, 60, 920);
+        p.TXT_Step = Ui.Label("TXT_Step", t, 60, 920, "1/3");
         p.TXT_Desc = Ui.Label("TXT_Desc", t, 320, 920);
         p.BTN_Close = Ui.Btn("BTN_Close", t, 590, 920, ed.OnClickCloseBtn);
         Button next = Ui.Btn("BTN_Next", t, 560, 220, p.NextStep);
@@ -365,7 +367,8 @@ public partial class Scene
         ui.TXT_Time = Ui.Label("TXT_Time", t, 520, 860);
         Ui.Btn("BTN_EnemyCreate", t, 560, 200, ui.OnClickEnemyCreate);
 
-        ui.PN_BtnGroup = Ui.Rect("PN_BtnGroup", t, 320, 780, 640, 60);
+        // RpgMode sets the group's local y: 0 at the bar's place, 50 above it.
+        ui.PN_BtnGroup = Ui.Rect("PN_BtnGroup", Ui.Rect("PN_BtnBar", t, 320, 780, 640, 60), 320, 780, 640, 60);
         Transform group = ui.PN_BtnGroup;
         Button speed = Ui.Btn("BTN_Speed", group, 60, 780, ui.OnClickSpeed);
         ui._txtSpeed = Ui.Label("TXT_Speed", speed.transform, 60, 780, "x1");

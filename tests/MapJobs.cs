@@ -195,12 +195,12 @@ public class MapJobs
         Assert.True(g.D._enemyList.Single().GetComponent<Animation>().isPlaying);
         // The thunder effect's light fades and goes.
         GameObject thunder = MN_ObjectPool.Instance.PopFromPool(g.D.ReplaceParticleType(eParticle_Type.White));
-        Light li = thunder.transform.GetChild(0).GetComponent<Light>();
+        Light li = thunder.GetComponent<Light>();
         float i0 = li.intensity;
         g.Run("wait 0.05");
         Assert.True(li.intensity < i0);
         g.Wait(0.5f);
-        Assert.True(li == null);
+        Assert.True(thunder == null);
         // UiEffectListPool lends cleared lists and takes them back.
         List<int> l = UiEffect.UiEffectListPool<int>.Get();
         l.Add(1);

@@ -154,13 +154,14 @@ public class PlayJobs
     }
 
     /// <summary>
-    /// One dragon of each type beside the endless map's road (kept on their tiles by the save).
+    /// One dragon of each type beside the endless map's road (kept on their tiles by the save), the
+    /// hidden one (20) near its end.
     /// </summary>
     [Fact]
     public void J06_DragonsFight()
     {
         int[] tiles = { 73, 65, 57, 74, 66 };
-        string dir = Game.Seed("Tile_73", 1, "Tile_65", 2, "Tile_57", 3, "Tile_74", 4, "Tile_66", 5);
+        string dir = Game.Seed("Tile_73", 1, "Tile_65", 2, "Tile_57", 3, "Tile_74", 4, "Tile_66", 5, "Tile_6", 20);
         using Game g = new Game(dir);
         g.Play(2);
         Dragon[] ds = tiles.Select(g.On).ToArray();
@@ -174,6 +175,15 @@ public class PlayJobs
         int escaped = 20 - g.D._userHp;
         Assert.True(escaped < 10);
         Assert.Equal(300 + 10 * (10 - escaped) + 10 / 3 * escaped, g.D._userGold);
+        // With the others sold, the hidden dragon's attack is white, red and yellow at once.
+        Dragon hidden = g.On(6);
+        g.Run("call CVS_UI.OpenStage100 false");
+        Assert.Equal(new[] { hidden }, g.D._myDragonList);
+        g.Wave();
+        bool white = false, red = false, yellow = false;
+        Assert.True(g.Frames(900, () => (white |= UnityEngine.Object.FindObjectOfType<SciFiArsenal.SciFiLightFade>() != null)
+            & (red |= g.S.FireList.childCount > 0 && g.S.FireList.GetChild(0).GetComponent<Fire>()._type == eParticle_Type.Hidden)
+            & (yellow |= hidden._atkParticle._yellowParticle.target != null)), (white, red, yellow).ToString());
     }
 
     [Fact]
