@@ -102,6 +102,7 @@ public class AtkParticle : MonoBehaviour
             if (_dragon._target != null && !_dragon._target.gameObject.activeSelf)
             {
                 _target = null;
+                _dragon._target = null;
                 _yellowParticle.target = null;
             }
 

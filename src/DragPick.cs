@@ -505,11 +505,12 @@ public class DragPick : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDr
 
     /// <summary>
     /// Skill icons still cooling down, or lacking Cell_Skill, cannot be picked; the egg icon always
-    /// can.
+    /// can. A press on no pickable icon picks nothing.
     /// </summary>
     public void OnPointerDown(PointerEventData data)
     {
         _beginPos = data.position;
+        _selectObj = null;
 
         foreach (RectTransform pick in _pickList)
         {

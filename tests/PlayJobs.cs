@@ -146,6 +146,10 @@ public class PlayJobs
         g.Run("tap 42");
         Assert.Equal(1, g.On(42)._star);
         Assert.Equal(100, g.D._userGold);
+        // After a tap on the egg, a drag that starts on no pickable icon buys nothing.
+        g.Run("press Egg", "drag Skill_2 44");
+        Assert.Null(g.On(44));
+        Assert.Equal(100, g.D._userGold);
         g.Run("drag Egg 41", "drag Egg 44");
         Assert.NotNull(g.On(41));
         Assert.Null(g.On(44));
@@ -184,6 +188,20 @@ public class PlayJobs
         Assert.True(g.Frames(900, () => (white |= UnityEngine.Object.FindObjectOfType<SciFiArsenal.SciFiLightFade>() != null)
             & (red |= g.S.FireList.childCount > 0 && g.S.FireList.GetChild(0).GetComponent<Fire>()._type == eParticle_Type.Hidden)
             & (yellow |= hidden._atkParticle._yellowParticle.target != null)), (white, red, yellow).ToString());
+        // A yellow dragon stops hitting an enemy that is no longer active.
+        using Game y = new Game(Game.Seed("Tile_57", 3));
+        y.Play(2);
+        y.Wave();
+        Dragon yd = y.On(57);
+        Assert.True(y.Frames(900, () => yd._target != null && yd._atkParticle._yellowParticle.target != null));
+        yd.StopCoroutine("UpdateTarget");
+        Enemy e = yd._target.GetComponent<Enemy>();
+        e.gameObject.SetActive(false);
+        int hp = e._hp;
+        y.Wait(1);
+        Assert.Equal(hp, e._hp);
+        Assert.Null(yd._target);
+        Assert.Null(yd._atkParticle._yellowParticle.target);
     }
 
     [Fact]
