@@ -221,14 +221,14 @@ public class CVS_MapSelect : MonoBehaviour {
         dic.Add("uuid", mapid.ToString());
         dic.Add("uno", MN_Data.Instance._userNo.ToString());
         if (MN_Net.Instance._aya)
-            StartCoroutine(CallBackRemove(MN_Net.Instance.POST("http://maps.example/api/df/map/deletemap.php", dic)));
+            StartCoroutine(CallBackRemove(MN_Net.Instance.POST("http://maps.example/api/df/map/deletemap.php", dic), MN_Data.Instance.mapList[selectCellIdx]));
     }
 
     /// <summary>
-    /// The server answers "1" on success; the map is then saved again locally with uuid -1 so it
-    /// counts as local-only.
+    /// The server answers "1" on success; the map that was selected when the request went out is
+    /// then saved again locally with uuid -1 so it counts as local-only.
     /// </summary>
-    IEnumerator CallBackRemove(WWW www)
+    IEnumerator CallBackRemove(WWW www, Map map)
     {
         yield return www;
         // int.Parse throws on an empty or non-numeric reply, which ends the coroutine without a
@@ -236,7 +236,7 @@ public class CVS_MapSelect : MonoBehaviour {
         if (int.Parse(www.text) == 1)
         {
             MN_Layer.Instance.ShowToast(MN_Data.Instance.GetLangText("map_remove_desc2"));
-            MN_Xml.Instance.SaveMapXml(MN_Data.Instance.mapList[selectCellIdx].fieldList, MN_Data.Instance.mapList[selectCellIdx].roadList, MN_Data.Instance.mapList[selectCellIdx].enemyInfoList, MN_Data.Instance.mapList[selectCellIdx]._memo, -1, MN_Data.Instance.mapList[selectCellIdx]._url, MN_Data.Instance.mapList[selectCellIdx]._desc);
+            MN_Xml.Instance.SaveMapXml(map.fieldList, map.roadList, map.enemyInfoList, map._memo, -1, map._url, map._desc);
             Init();
         }
         else
@@ -419,7 +419,7 @@ public class CVS_MapSelect : MonoBehaviour {
                         dic.Add("uuid", MN_Data.Instance.mapList[selectCellIdx]._uuid.ToString());
 
                         if (MN_Net.Instance._aya)
-                            StartCoroutine(CallBackUpload(MN_Net.Instance.POST("http://maps.example/api/df/map/newmap.php", dic)));
+                            StartCoroutine(CallBackUpload(MN_Net.Instance.POST("http://maps.example/api/df/map/newmap.php", dic), MN_Data.Instance.mapList[selectCellIdx]));
                     }
                 }
             }
@@ -430,17 +430,17 @@ public class CVS_MapSelect : MonoBehaviour {
         }
     }
 
-    IEnumerator CallBackUpload(WWW www)
+    IEnumerator CallBackUpload(WWW www, Map map)
     {
         yield return www;
 
-        // The reply body is the new uuid; it is stored in the map file so later views treat the
-        // map as uploaded.
-        if (www.text.Length != 0)
+        // The reply body is the new uuid; it is stored in the file of the map that was sent so
+        // later views treat the map as uploaded.
+        int uuid;
+        if (int.TryParse(www.text, out uuid))
         {
             MN_Layer.Instance.ShowToast(MN_Data.Instance.GetLangText("map_upload_desc5"));
-            Map map = MN_Data.Instance.mapList[selectCellIdx];
-            map._uuid = int.Parse(www.text);
+            map._uuid = uuid;
             MN_Xml.Instance.SaveMapXml(map.fieldList, map.roadList, map.enemyInfoList, map._memo, map._uuid, map._url, map._desc);
             Init();
         }

@@ -331,7 +331,6 @@ public class CVS_MapShare : MonoBehaviour
     IEnumerator MapSearchLoad(WWW www)
     {
         yield return www;
-        ListClear();
 
         string strResult =    www.text;
         // Throws if the reply is not a JSON object containing "rst".
@@ -343,6 +342,8 @@ public class CVS_MapShare : MonoBehaviour
 
         else // 성공
         {
+            // A found map replaces the lists; with none found the shown list stays.
+            ListClear();
             MN_Layer.Instance.TXT_Test.text +=   www.text;
             var test = (Dictionary<string, object>)Json.Read(www.text);
 
@@ -417,6 +418,8 @@ public class CVS_MapShare : MonoBehaviour
                 if (item.Value.ToString().Contains("System.Object[]")) continue;
                 idx = 2;
             }
+            // Any other key (a result code, say) is no list.
+            if (idx == -1) continue;
             {
                 var data = item.Value as Dictionary<string, object>;
 

@@ -35,7 +35,7 @@ public class CVS_NickName : MonoBehaviour
 
             // When _aya is false, the panel closes and no name is sent.
             if (MN_Net.Instance._aya) {
-                StartCoroutine(NickName(MN_Net.Instance.POST("http://api.example/api/df/user/newname.php", __postDic)));
+                StartCoroutine(NickName(MN_Net.Instance.POST("http://api.example/api/df/user/newname.php", __postDic), _inputField.text));
             }
             else {
                 gameObject.SetActive(false);
@@ -44,7 +44,7 @@ public class CVS_NickName : MonoBehaviour
         }
     }
 
-    IEnumerator NickName(WWW www)
+    IEnumerator NickName(WWW www, string nick)
     {
         yield return www;
 
@@ -58,11 +58,11 @@ public class CVS_NickName : MonoBehaviour
         }
         else {
             MN_Data.Instance._userNo = uno;
-            MN_Data.Instance._userNick = _inputField.text;
+            MN_Data.Instance._userNick = nick;
             gameObject.SetActive(false);
 
-            // The name is read from the field again, so it shows what the field holds now.
-            if(MN_Net.Instance._aya) MN_Layer.Instance.ShowToast(string.Format(MN_Data.Instance.GetLangText("login_1"), _inputField.text));
+            // The name is the one that was sent, whatever the field holds now.
+            if(MN_Net.Instance._aya) MN_Layer.Instance.ShowToast(string.Format(MN_Data.Instance.GetLangText("login_1"), nick));
         }
     }
 }

@@ -182,10 +182,7 @@ public sealed class Server : IDisposable
         DataFile = Path.Combine(Game.NewDir(), "server.json");
         if (dataJson != null)
             File.WriteAllText(DataFile, dataJson);
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
+        int port = FreePort();
         string bin = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "GameServer", "bin"));
         ProcessStartInfo si = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
         foreach (string a in new[] { Path.Combine(bin, "GameServer.dll"), "--port", port.ToString(), "--data", DataFile })
@@ -195,6 +192,15 @@ public sealed class Server : IDisposable
         while ((line = p.StandardOutput.ReadLine()) != null && !line.Contains("listening on")) { }
         Assert.NotNull(line);
         Url = "http://127.0.0.1:" + port;
+    }
+
+    public static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
     }
 
     public string Data => File.Exists(DataFile) ? File.ReadAllText(DataFile) : "";

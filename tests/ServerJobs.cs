@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +21,28 @@ public class ServerJobs
         using (StreamWriter w = new StreamWriter(new GZipStream(ms, CompressionMode.Compress)))
             w.Write(xml);
         return Convert.ToBase64String(ms.ToArray());
+    }
+
+    /// <summary>
+    /// A server on a free loopback port that gives every request the same reply.
+    /// </summary>
+    static HttpListener Answering(string reply, out string url)
+    {
+        url = "http://127.0.0.1:" + Server.FreePort();
+        HttpListener l = new HttpListener();
+        l.Prefixes.Add(url + "/");
+        l.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext c = l.GetContext();
+                byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                c.Response.Close();
+            }
+        });
+        return l;
     }
 
     static void Nick(Game g, string name)
@@ -60,10 +85,13 @@ public class ServerJobs
         Nick(g, "Ann");
         g.Run("click CVS_MapSelect/BTN_Upload");
         g.Toast("map_upload_desc");
-        g.Run("click CVS_MapSelect/BTN_Upload");
+        // Another map chosen before the reply comes keeps its own number.
+        g.S.MapSelect.Upload();
+        g.Run("click " + g.CellPath(g.Cell("Old")));
         g.Net();
         g.Toast("map_upload_desc5");
         Assert.Contains("<uuid>4</uuid>", File.ReadAllText(mine));
+        Assert.Contains("<uuid>99</uuid>", File.ReadAllText(old));
         Assert.Contains("\"nm\":\"Mine\"", sv.Data);
         int c = g.Cell("Mine");
         Assert.Equal(Game.T("map_no") + "\n4", g.S.MapSelect.ScrollOpti.cellList[c].GetComponent<Cell_Minimap>().TXT_MapId.text);
@@ -71,7 +99,9 @@ public class ServerJobs
         g.Run("click CVS_MapSelect/BTN_Upload", "click CVS_MapSelect/BTN_Upload");
         g.Toast("map_upload_desc4");
         // Removing it asks the server and keeps the map as a local one.
-        g.Run("click CVS_MapSelect/BTN_Remove", "click CVS_MapSelect/BTN_Remove");
+        g.Run("click CVS_MapSelect/BTN_Remove");
+        g.S.MapSelect.Remove();
+        g.Run("click " + g.CellPath(g.Cell("Old")));
         g.Net();
         g.Toast("map_remove_desc2");
         Assert.Contains("<uuid>-1</uuid>", File.ReadAllText(mine));
@@ -153,6 +183,7 @@ public class ServerJobs
         g.Run("type CVS_MapShare/IF_Search 77", "click CVS_MapShare/BTN_Search");
         g.Net();
         g.Toast("serach_not");
+        Assert.Single(sh.GetMapList());
         g.Run("type CVS_MapShare/IF_Search 4", "click CVS_MapShare/BTN_Search");
         g.Net();
         Assert.Equal(Game.T("serach_result"), sh._title.text);
@@ -184,6 +215,14 @@ public class ServerJobs
         // The leaderboards closed above left the map list one back handler: Escape opens its exit panel.
         g.Run("key Escape");
         Assert.True(g.S.MapSelect.PN_Exit.activeSelf);
+        // A reply with a key beside the three lists (a result code) still fills them.
+        string row = "{\"id\":4,\"pc\":5,\"md\":\"" + Zip(Game.MapXml("Shared", -1)) + "\",\"nm\":\"Shared\",\"nick\":\"Ann\"}";
+        using HttpListener fixedReply = Answering("{\"rst\":1,\"d_pc\":{\"0\":" + row + "},\"t_pc\":[],\"na\":[]}", out string url);
+        using Game f = new Game(server: url);
+        f.Wait(2);
+        f.Run("click CVS_MapSelect/BTN_MapShare");
+        f.Net();
+        Assert.Equal(new[] { "Shared" }, f.S.MapShare.GetMapList().Select(m => m._memo));
     }
 
     [Fact]
