@@ -539,7 +539,7 @@ public class CVS_UI : MonoBehaviour
 		}
 
 		bool boss = false;
-		int hp = 0;
+		long hp = 0;
 		int gold = 0;
 
 		if (_mapIdx == 2) {
@@ -548,7 +548,8 @@ public class CVS_UI : MonoBehaviour
 			int hpMuiltiple3 = (i / 100) * 2;
 
 			// Example: stage 9 gives 150*10*2 = 3000 HP, times 10 for the boss, which is 30000.
-			// From 39 on it is multiplied by (i/10)*3, and from 100 by (i/50)*((i/100)*2).
+			// From 39 on it is multiplied by (i/10)*3, and from 100 by (i/50)*((i/100)*2). It is
+			// capped at int.MaxValue, which the boss of stage 169 passes.
 			hp = 150 * (i + 1) * ((i/5) + 1);
 			if (i >= 39) {
 				hp *= hpMuiltiple;
@@ -572,6 +573,7 @@ public class CVS_UI : MonoBehaviour
 			if (_autoMana) {
 				gold *= 2;
 			}
+			hp = System.Math.Min (hp, int.MaxValue);
 		} else {			
 			boss = enemyInfoList [i]._isBoss;
 			hp = enemyInfoList [i]._hp;
@@ -596,8 +598,8 @@ public class CVS_UI : MonoBehaviour
 			enemy.transform.localScale = new Vector3 (scale + 0.5f, scale + 0.5f, scale + 0.5f);
 			Enemy cs_enemy = enemy.GetComponent<Enemy> ();		
 			cs_enemy._gold = gold;
-			cs_enemy._hp = hp;
-			cs_enemy._hp_ = hp;
+			cs_enemy._hp = (int)hp;
+			cs_enemy._hp_ = (int)hp;
 			cs_enemy.isBoss = boss;
 			cs_enemy.Init ();
 					
@@ -616,8 +618,8 @@ public class CVS_UI : MonoBehaviour
 					enemy.transform.localScale = new Vector3 (scale, scale, scale);
 					Enemy cs_enemy = enemy.GetComponent<Enemy>();
 					cs_enemy._gold = gold;
-					cs_enemy._hp = hp;
-					cs_enemy._hp_ = hp;
+					cs_enemy._hp = (int)hp;
+					cs_enemy._hp_ = (int)hp;
 					cs_enemy.Init();
 					MN_Data.Instance._enemyList.Add(enemy);				
 				});

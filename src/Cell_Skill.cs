@@ -35,7 +35,7 @@ public class Cell_Skill : MonoBehaviour
     public void OnCoolTime()
     {
         CoolTimeCheck = false;
-        startTime = 0;
+        startTime = -1;
         IMG_Cool.fillAmount = 0;
         TXT_Time.gameObject.SetActive(true);
         this.StartCoroutine("UpdateTime");
@@ -53,8 +53,8 @@ public class Cell_Skill : MonoBehaviour
     {
         while (true)
         {
-            // Counts whole seconds; with CoolTime 10 the fill goes 0.1, 0.2, ... and ends after
-            // ten ticks.
+            // Counts whole seconds from 0, the first tick at once; with CoolTime 10 the fill goes
+            // 0, 0.1, 0.2, ... and ends ten seconds later.
             startTime++;
             UpdateCoolTime();
             if (startTime >= CoolTime)

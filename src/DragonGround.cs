@@ -114,7 +114,7 @@ public class DragonGround : MonoBehaviour
             CVS_MixUp = MN_ObjectPool.Instance.PopFromPool("CVS_MixUp");
             CVS_MixUp.transform.position = new Vector3(transform.position.x,transform.position.y + 1,transform.position.z);
             CVS_MixUp.transform.localScale = Vector3.zero;
-            CVS_MixUp.transform.DOScale(new Vector3(0.005f, 0.005f, 0.005f), 0.7f).OnComplete(() =>
+            CVS_MixUp.transform.DOScale(new Vector3(0.005f, 0.005f, 0.005f), 0.7f).SetId(this).OnComplete(() =>
             {
                 seq = DOTween.Sequence();
                 // After growing in, the indicator pulses between half and full scale forever until
@@ -133,8 +133,9 @@ public class DragonGround : MonoBehaviour
         if (CVS_MixUp != null)
         {
             MN_ObjectPool.Instance.PushToPool("CVS_MixUp",CVS_MixUp);
-            // Killing with complete before dropping the reference stops the infinite loop from
-            // tweening a pooled object.
+            // Killing the grow tween (without its callback) and the infinite loop before dropping
+            // the reference stops them from tweening a pooled object.
+            DOTween.Kill(this);
             seq.Kill(true);
             CVS_MixUp = null;
         }

@@ -176,12 +176,12 @@ public class Enemy : MonoBehaviour
         var value = _queue.Dequeue();
         // Bar turns to colour 0 between 30% and 60% hp and colour 1 below 30%; either step drops
         // the boss shield.
-        if ((_hp_ * 0.6f > value && _hp_ * 0.3f < value) && _hpRender.material != _colorList[0])
+        if ((_hp_ * 0.6f > value && _hp_ * 0.3f < value) && _hpRender.sharedMaterial != _colorList[0])
         {
             ShieldActive(false);
             _hpRender.material = _colorList[0];
         }
-        else if (_hp_ * 0.3f > value && _hpRender.material != _colorList[1])
+        else if (_hp_ * 0.3f > value && _hpRender.sharedMaterial != _colorList[1])
         {
             ShieldActive(false);
             _hpRender.material = _colorList[1];
@@ -232,6 +232,11 @@ public class Enemy : MonoBehaviour
                 CriUi._adType = eParticle_Type.Blue;
                 CriUi.MakeUI();
                 _time = 0;
+                // A tick that kills ends the enemy here: it neither moves on nor escapes.
+                if (_die2)
+                {
+                    return;
+                }
             }
 
             if (Tonado)

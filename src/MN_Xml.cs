@@ -1,6 +1,7 @@
 using obsavia;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Unity.IO.Compression;
@@ -39,11 +40,10 @@ public class MN_Xml : MonoBehaviour
             XmlElement node = document.CreateElement("row");
             node.SetAttribute("No", cfgFieldList[i].No.ToString());
             node.SetAttribute("TileNo", cfgFieldList[i].TileNo.ToString());
-            // Floats are written and parsed with the current culture, so a file reads back only
-            // under a culture using the same decimal separator.
-            node.SetAttribute("X", cfgFieldList[i].Pos.x.ToString());
-            node.SetAttribute("Y", cfgFieldList[i].Pos.y.ToString());
-            node.SetAttribute("Z", cfgFieldList[i].Pos.z.ToString());
+            // Floats are written and parsed with a dot whatever the device's culture.
+            node.SetAttribute("X", cfgFieldList[i].Pos.x.ToString(CultureInfo.InvariantCulture));
+            node.SetAttribute("Y", cfgFieldList[i].Pos.y.ToString(CultureInfo.InvariantCulture));
+            node.SetAttribute("Z", cfgFieldList[i].Pos.z.ToString(CultureInfo.InvariantCulture));
 
             root.AppendChild(node);
         }
@@ -69,9 +69,9 @@ public class MN_Xml : MonoBehaviour
         {
             int     No       = int.Parse(ItemElement.GetAttribute("No"));
             int     TileNo   = int.Parse(ItemElement.GetAttribute("TileNo"));
-            float   x        = float.Parse(ItemElement.GetAttribute("X"));
-            float   y        = float.Parse(ItemElement.GetAttribute("Y"));
-            float   z        = float.Parse(ItemElement.GetAttribute("Z"));
+            float   x        = float.Parse(ItemElement.GetAttribute("X"), CultureInfo.InvariantCulture);
+            float   y        = float.Parse(ItemElement.GetAttribute("Y"), CultureInfo.InvariantCulture);
+            float   z        = float.Parse(ItemElement.GetAttribute("Z"), CultureInfo.InvariantCulture);
 
             CfgField cfgField = new CfgField();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -15,7 +16,7 @@ public class RuleTests
     public void EndlessWaveHpGoldAndScale()
     {
         // Plain, a boss (x10), from stage 39 on (x (i/10)*3), from 100 on (x (i/50)*(i/100)*2).
-        var cases = new[] { (0, 150, 10, 1f), (9, 30000, 100, 1.59f), (39, 4320000, 200, 1.89f), (100, 38178000, 60, 1.5f) };
+        var cases = new[] { (0, 150, 10, 1f), (9, 30000, 100, 1.59f), (39, 4320000, 200, 1.89f), (100, 38178000, 60, 1.5f), (169, int.MaxValue, 900, 2f) };
         foreach ((int stage, int hp, int gold, float scale) in cases)
         {
             using Game g = new Game(Game.Seed("Stage", stage));
@@ -89,6 +90,16 @@ public class RuleTests
         Assert.Equal(new[] { 0, 0, 1 }, g.D._missionCountList);
         Assert.Equal(1, PlayerPrefs.GetInt("Mission_2"));
         Assert.DoesNotContain("toast:", g.Out);
+        // A mark turned off while it grows stays still in the pool.
+        DragonGround ground = g.Tile(58).GetComponent<DragonGround>();
+        ground.OnMixUi();
+        Transform mark = ground.CVS_MixUp.transform;
+        g.Wait(0.1f);
+        ground.OffMixUi();
+        float scale = mark.localScale.x;
+        g.Wait(1);
+        Assert.Equal(scale, mark.localScale.x);
+        Assert.DoesNotContain("Tween stopped", g.Out);
     }
 
     [Fact]
@@ -170,6 +181,15 @@ public class RuleTests
         Assert.Matches(@"[/\\]CustomMap[/\\]Map_\d{4}-\d\d-\d\d-\d\d-\d\d-\d\d\.xml$", n._url);
         Assert.Equal("Y;12;;5:2:3,6:3:0;6,5;0:10:2:False,1:20:3:False", MapJobs.Sig(g.D.mapList[g.Cell("Y")]));
         Assert.Throws<FormatException>(() => x.Decompress("not base64!"));
+        // The field grid reads the same under a culture with a decimal comma.
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        Vector3 pos = MN_Cfg.Instance.GetCfgField(6).Pos;
+        CultureInfo.CurrentCulture = comma;
+        try { x.CfgFieldRead(); }
+        finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+        Assert.Equal(pos, MN_Cfg.Instance.GetCfgField(6).Pos);
     }
 
     [Fact]
@@ -285,9 +305,9 @@ public class RuleTests
         g.D.SetMana(40);
         g.Run("press Skill_2");
         Cell_Skill s2 = g.S.DragPick._Cell_Skill[1];
-        Assert.Equal("00:00:29", s2.TXT_Time.text);
+        Assert.Equal("00:00:30", s2.TXT_Time.text);
         g.Wait(2.2f);
-        Assert.Equal("00:00:26", s2.TXT_Time.text);
+        Assert.Equal("00:00:27", s2.TXT_Time.text);
         g.Wait(19);
         Assert.True(s2.CoolTimeCheck && !s2.TXT_Time.gameObject.activeSelf);
         Assert.Equal(1f, s2.IMG_Cool.fillAmount);
@@ -366,6 +386,16 @@ public class RuleTests
         Assert.Equal("boom3", MN_Sound.Instance.effectAudio.lastPlayed.name);
         g.Wait(2);
         Assert.True(b == null);
+        // A freeze tick that kills at the last waypoint pays the gold once and costs no HP.
+        g.Wave();
+        Enemy e = null;
+        Assert.True(g.Frames(2000, () => g.D._enemyList.Count > 0 && (e = g.D._enemyList[0].GetComponent<Enemy>())._target == g.D._wavePoints[^1].Pos));
+        e.transform.position = e._target;
+        e._hp = 1;
+        int gold = g.D._userGold, userHp = g.D._userHp;
+        e.SetFreeze(true);
+        g.R.Frame();
+        Assert.Equal((userHp, gold + e._gold), (g.D._userHp, g.D._userGold));
     }
 
     [Fact]

@@ -23,6 +23,7 @@ namespace UnityEngine
     public class Renderer : Behaviour
     {
         public Material material;
+        public Material sharedMaterial => material;
     }
 
     public class MeshRenderer : Renderer { }
