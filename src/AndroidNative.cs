@@ -8,8 +8,8 @@ public class AndroidNative : MonoBehaviour
     public AndroidJavaObject _javaObj = null;
 
     void Awake () {
-        AndroidJavaClass __car = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         // Fetched once in Awake; this needs the Android player runtime.
-        _javaObj = __car.GetStatic<AndroidJavaObject>("currentActivity");
+        _javaObj = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
     }
 }

@@ -31,28 +31,28 @@ public class AtkParticle : MonoBehaviour
                 _dragon._audio.PlayOneShot(clip);
 
                 Enemy _e = _target.GetComponent<Enemy>();
-                List<GameObject> listtt = new List<GameObject>();
-                listtt.Add(_target.gameObject);
+                List<GameObject> chain = new List<GameObject>();
+                chain.Add(_target.gameObject);
 
                 // The bonus is random from 0 to 10% of _ad and truncated before scaling. E.g. _ad
                 // 50, bonus 3, _defence 0.8: (50 + 3) * 0.8 = 42.4, so 42.
                 float _perPower = Random.Range(0f, _dragon._ad * 0.1f);
                 int dmg = (int)((_dragon._ad + (int)_perPower) * _e._defence);
 
-                _e.Thunder(dmg, 0, listtt, _dragon._type);
+                _e.Thunder(dmg, 0, chain, _dragon._type);
 
                 GameObject obj = Singleton<MN_ObjectPool>.Instance.PopFromPool(MN_Data.Instance.ReplaceParticleType(eParticle_Type.White));
 
                 obj.transform.position = this.transform.position;
                 obj.SetActive(true);
 
-                Vector3 tv = _target.position - obj.transform.position;
+                Vector3 relativePos = _target.position - obj.transform.position;
 
-                Quaternion pr = Quaternion.LookRotation(tv);
+                Quaternion rotation = Quaternion.LookRotation(relativePos);
 
-                obj.transform.rotation = pr;
+                obj.transform.rotation = rotation;
                 // Effect size follows the distance, e.g. 10 units gives startSize 3.5.
-                obj.GetComponent<ParticleSystem>().startSize = Vector3.Magnitude(tv) * 0.35f;
+                obj.GetComponent<ParticleSystem>().startSize = Vector3.Magnitude(relativePos) * 0.35f;
             }
             if (_dragon._type == eParticle_Type.Red || _dragon._type == eParticle_Type.Hidden)
             {

@@ -96,7 +96,7 @@ public class CVS_Critical : MonoBehaviour
 		seq.Append(_textGold.transform.DOLocalJump(new Vector3(1.2f, 0, 0), 1, 1, delay));
 		// Halves the scale set above, so the shrink ends at half size in every axis.
 		seq.Join(_textGold.transform.DOScale(new Vector3(_textGold.transform.localScale.x * 0.5f, _textGold.transform.localScale.y * 0.5f, _textGold.transform.localScale.z * 0.5f), delay));
-		TweenerCore<float, float, FloatOptions> A = DOTween.To(() => _group.alpha, color => _group.alpha = color, 0.0f, delay);
+		TweenerCore<float, float, FloatOptions> A = DOTween.To(() => _group.alpha, alpha => _group.alpha = alpha, 0.0f, delay);
 
 		// Pooling is timed to match the tween length so the fade finishes first.
 		Invoke ("DestroyObj", delay);

@@ -42,7 +42,7 @@ public class CVS_Gold : MonoBehaviour
 		// A random sideways drift from -1 to 1 stops labels shown together from stacking.
 		seq.Append(_textGold.transform.DOLocalJump(new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, 0), 1, 1, delay));
 		seq.Join(_textGold.transform.DOScale(new Vector3(_textGold.transform.localScale.x * 0.5f, _textGold.transform.localScale.y * 0.5f, _textGold.transform.localScale.z * 0.5f), delay));
-		TweenerCore<float, float, FloatOptions> A = DOTween.To(() => _group.alpha, color => _group.alpha = color, 0.0f, delay);
+		TweenerCore<float, float, FloatOptions> A = DOTween.To(() => _group.alpha, alpha => _group.alpha = alpha, 0.0f, delay);
 
 		Invoke ("DestroyObj", delay);
 	}

@@ -6,11 +6,11 @@ public class CVS_Intro : MonoBehaviour
 {
     public CanvasGroup _cg;
 
-    void Test2() {
+    void ApplySettings() {
         Screen.SetResolution(640, 960, true);
         QualitySettings.vSyncCount = 0;
         // Invoke runs on scaled time, so after timeScale becomes 1.5 the remaining 0.5 s before
-        // Test takes about 0.33 real seconds.
+        // FadeOut takes about 0.33 real seconds.
         UnityEngine.Application.targetFrameRate = 33; 
         Time.timeScale = 1.5f;
 
@@ -20,7 +20,7 @@ public class CVS_Intro : MonoBehaviour
         MN_Sound.Instance.effectAudio.volume = .5f * ObscuredPrefs.GetFloat("EFFECT_VOLUME", .5f);
     }
 
-    void Test() {
+    void FadeOut() {
         // This fade is 1 scaled second, about 0.67 real seconds at timeScale 1.5. When it ends,
         // the intro is hidden.
         DOTween.To(() =>  _cg.alpha, x => _cg.alpha = x, 0f, 1f).OnComplete(() =>
@@ -33,8 +33,8 @@ public class CVS_Intro : MonoBehaviour
     void Start()
     {
         _cg.alpha = 1;
-        Invoke("Test", 1f);
-        // Runs before Test, so display, frame rate and audio are set before the fade starts.
-        Invoke("Test2", .5f);
+        Invoke("FadeOut", 1f);
+        // Runs before FadeOut, so display, frame rate and audio are set before the fade starts.
+        Invoke("ApplySettings", .5f);
     }
 }

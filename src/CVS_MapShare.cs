@@ -345,9 +345,9 @@ public class CVS_MapShare : MonoBehaviour
             // A found map replaces the lists; with none found the shown list stays.
             ListClear();
             MN_Layer.Instance.TXT_Test.text +=   www.text;
-            var test = (Dictionary<string, object>)Json.Read(www.text);
+            var json = (Dictionary<string, object>)Json.Read(www.text);
 
-            foreach (KeyValuePair<string, object> item in test)
+            foreach (KeyValuePair<string, object> item in json)
             {
                 if (item.Key.Contains("data"))
                 {
@@ -396,8 +396,8 @@ public class CVS_MapShare : MonoBehaviour
         yield return www;
         ListClear();
 
-        var test = (Dictionary<string, object>)Json.Read(www.text);
-        foreach (KeyValuePair<string, object> item in test)
+        var json = (Dictionary<string, object>)Json.Read(www.text);
+        foreach (KeyValuePair<string, object> item in json)
         {
             // 다운 map
             int idx = -1;

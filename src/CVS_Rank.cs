@@ -55,16 +55,16 @@ public class CVS_Rank : MonoBehaviour
     {
         Cell_Rank __cell = cell.GetComponent<Cell_Rank>();
         // idx must be below the count given to MakeCell, which is _rankList.Count.
-        stRankInfo __nfo = _rankList[idx];
+        stRankInfo __info = _rankList[idx];
 
-        __cell.TXT_Nick.text = __nfo.nick;
-        __cell.TXT_Rank.text = string.Format("{0}{1}", __nfo.rank, MN_Data.Instance.GetLangText("st"));
+        __cell.TXT_Nick.text = __info.nick;
+        __cell.TXT_Rank.text = string.Format("{0}{1}", __info.rank, MN_Data.Instance.GetLangText("st"));
 
         // Map 3 shows raw scores. All other maps show the score as a time.
         if (_uuid == 3) // 오버킬 모드
-            __cell.TXT_Score.text = __nfo.score.ToString(); 
+            __cell.TXT_Score.text = __info.score.ToString(); 
         else
-            __cell.TXT_Score.text = Util.GetReplaceSecondsToTime(__nfo.score, eTimeRegular.KOR_HMS); 
+            __cell.TXT_Score.text = Util.GetReplaceSecondsToTime(__info.score, eTimeRegular.KOR_HMS); 
     }
 
     public void RankPost(int uuid, string mapName="")

@@ -23,7 +23,7 @@ public class CVS_UI : MonoBehaviour
 	public CanvasGroup _uiAll;
 	public Transform _skill;
 	public Transform _stats;
-	int _bttomState;
+	int _bottomState;
 	DragonGround _ground;
 
 	public Text _txtSpeed;
@@ -209,8 +209,8 @@ public class CVS_UI : MonoBehaviour
 		DG.Tweening.Sequence createManaSeq = DOTween.Sequence();
 		createManaSeq.SetLoops (-1);
 		createManaSeq.InsertCallback (30, delegate {					
-			GameObject textObj= Singleton<MN_ObjectPool>.Instance.PopFromPool("Mana");
-			textObj.GetComponent<Mana>().Init();
+			GameObject manaObj= Singleton<MN_ObjectPool>.Instance.PopFromPool("Mana");
+			manaObj.GetComponent<Mana>().Init();
 		});
 	}
 
@@ -525,8 +525,8 @@ public class CVS_UI : MonoBehaviour
 		if (_mapIdx != 2) {			
 			DG.Tweening.Sequence createManaSeq = DOTween.Sequence();
 			createManaSeq.InsertCallback (Random.Range(3f,10f), delegate {
-				GameObject textObj= Singleton<MN_ObjectPool>.Instance.PopFromPool("Mana");
-				textObj.GetComponent<Mana>().Init();
+				GameObject manaObj= Singleton<MN_ObjectPool>.Instance.PopFromPool("Mana");
+				manaObj.GetComponent<Mana>().Init();
 			});
 		}
 
@@ -543,20 +543,20 @@ public class CVS_UI : MonoBehaviour
 		int gold = 0;
 
 		if (_mapIdx == 2) {
-			int hpMuiltiple = ((i / 10) * 3);
-			int hpMuiltiple2 = (i / 50);
-			int hpMuiltiple3 = (i / 100) * 2;
+			int hpMultiple = ((i / 10) * 3);
+			int hpMultiple2 = (i / 50);
+			int hpMultiple3 = (i / 100) * 2;
 
 			// Example: stage 9 gives 150*10*2 = 3000 HP, times 10 for the boss, which is 30000.
 			// From 39 on it is multiplied by (i/10)*3, and from 100 by (i/50)*((i/100)*2). It is
 			// capped at int.MaxValue, which the boss of stage 169 passes.
 			hp = 150 * (i + 1) * ((i/5) + 1);
 			if (i >= 39) {
-				hp *= hpMuiltiple;
+				hp *= hpMultiple;
 			}
 			if (i >= 100) {
-				hp *= hpMuiltiple2;
-				hp *= hpMuiltiple3;
+				hp *= hpMultiple2;
+				hp *= hpMultiple3;
 			}
 
 			gold = ((i / 20) + 1) * 10;
@@ -826,7 +826,7 @@ public class CVS_UI : MonoBehaviour
 			seq1.Join (
 				_skill.DOLocalMoveY (-15f, 0.5f)
 			);
-			_bttomState = 1;
+			_bottomState = 1;
 
 			SelectArrow.gameObject.SetActive (false);
 		} else {			
@@ -844,7 +844,7 @@ public class CVS_UI : MonoBehaviour
 			seq1.Join (
 				_stats.DOLocalMoveY (-15f, 0.5f)
 			);
-			_bttomState = 0;
+			_bottomState = 0;
 			SelectArrow.gameObject.SetActive (true);
 			SelectArrow.position = _ground._targetDragon.transform.position;
 			SelectArrow.position = new Vector3 (SelectArrow.position.x, 1.6f, SelectArrow.position.z);

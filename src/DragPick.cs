@@ -209,23 +209,23 @@ public class DragPick : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDr
 
             if (dragonGround._targetDragon == null && MN_Data.Instance._userGold >= _needGold)
             {
-                GameObject egg = null;
-                // Price picks the dragon tier; any other _needGold leaves egg null. Each tier list
-                // must hold at least five entries, since Random.Range(0, 5) returns 0 to 4.
+                GameObject dragonPrefab = null;
+                // Price picks the dragon tier; any other _needGold leaves dragonPrefab null. Each tier
+                // list must hold at least five entries, since Random.Range(0, 5) returns 0 to 4.
                 if (_needGold == 100)
                 {
-                    egg = MN_Data.Instance._dragon1List[UnityEngine.Random.Range(0, 5)];
+                    dragonPrefab = MN_Data.Instance._dragon1List[UnityEngine.Random.Range(0, 5)];
                 }
                 else if (_needGold == 300)
                 {
-                    egg = MN_Data.Instance._dragon2List[UnityEngine.Random.Range(0, 5)];
+                    dragonPrefab = MN_Data.Instance._dragon2List[UnityEngine.Random.Range(0, 5)];
                 }
                 else if(_needGold == 2700)
                 {
-                    egg = MN_Data.Instance._dragon4List[UnityEngine.Random.Range(0, 5)];
+                    dragonPrefab = MN_Data.Instance._dragon4List[UnityEngine.Random.Range(0, 5)];
                 }
 
-                GameObject newDragon = Instantiate(egg, _selectDragon.transform.position, Quaternion.Euler(0,90,0)); // 드래곤 생성
+                GameObject newDragon = Instantiate(dragonPrefab, _selectDragon.transform.position, Quaternion.Euler(0,90,0)); // 드래곤 생성
                 newDragon.transform.SetParent(MN_Layer.Instance._dragons);
 
                 Dragon dragon = newDragon.GetComponent<Dragon>();

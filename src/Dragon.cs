@@ -21,7 +21,7 @@ public class Dragon : MonoBehaviour
     public AudioSource _audio;
     private bool _init;
     private float _frameTime;
-    private Transform _trsform;
+    private Transform _transform;
     public DragonGround DragonGround;
 
     private void Awake()
@@ -83,7 +83,7 @@ public class Dragon : MonoBehaviour
         }
         
         _ad_ = _ad;
-        _trsform = transform;
+        _transform = transform;
         _frameTime = 0.05f;
         _ani.SetTrigger("Init");
         // Neutral multiplier; totems raise it from outside.
@@ -138,14 +138,14 @@ public class Dragon : MonoBehaviour
             // below.
             _time += _frameTime;
             float shortestDistance = Mathf.Infinity;
-            GameObject nearestNemy = null;
+            GameObject nearestEnemy = null;
             foreach (GameObject item in MN_Data.Instance._enemyList)
             {
-                float distanceTo = Vector3.Distance(_trsform.position, item.transform.position);
+                float distanceTo = Vector3.Distance(_transform.position, item.transform.position);
                 if (distanceTo < shortestDistance)
                 {
                     shortestDistance = distanceTo;
-                    nearestNemy = item;
+                    nearestEnemy = item;
                 }
             }
 
@@ -153,27 +153,27 @@ public class Dragon : MonoBehaviour
             // to a closer enemy mid-attack.
             if (_target != null && !_target.GetComponent<Enemy>()._die)
             {
-                float dist = Vector3.Distance(_trsform.position, _target.transform.position);
+                float dist = Vector3.Distance(_transform.position, _target.transform.position);
                 if (dist < Mathf.Infinity)
                 {
                     if (dist <= _range)
                     {
                         Atk();
-                        Vector3 relativePos = _target.position - _trsform.position;
+                        Vector3 relativePos = _target.position - _transform.position;
                         Quaternion rotation = Quaternion.LookRotation(relativePos);
                         // Turn a tenth-step per tick toward the target (0.05 * 10 = 0.5 of the
                         // way) and keep only yaw so the model stays upright.
                         var cur = Quaternion.Lerp(transform.rotation, rotation, _frameTime * 10).eulerAngles;
-                        _trsform.rotation = Quaternion.Euler(0, cur.y, 0);
+                        _transform.rotation = Quaternion.Euler(0, cur.y, 0);
                     }
-                    else if (nearestNemy != null && shortestDistance <= _range)
+                    else if (nearestEnemy != null && shortestDistance <= _range)
                     {
-                        _target = nearestNemy.transform;
+                        _target = nearestEnemy.transform;
                         Atk();
-                        Vector3 relativePos = _target.position - _trsform.position;
+                        Vector3 relativePos = _target.position - _transform.position;
                         Quaternion rotation = Quaternion.LookRotation(relativePos);
                         var cur = Quaternion.Lerp(transform.rotation, rotation, _frameTime * 10).eulerAngles;
-                        _trsform.rotation = Quaternion.Euler(0, cur.y, 0);
+                        _transform.rotation = Quaternion.Euler(0, cur.y, 0);
                     }
                     else
                     {
@@ -182,14 +182,14 @@ public class Dragon : MonoBehaviour
                     }
                 }
             }
-            else if (nearestNemy != null && shortestDistance <= _range && _target == null)
+            else if (nearestEnemy != null && shortestDistance <= _range && _target == null)
             {
-                _target = nearestNemy.transform;
+                _target = nearestEnemy.transform;
                 Atk();
-                Vector3 relativePos = _target.position - _trsform.position;
+                Vector3 relativePos = _target.position - _transform.position;
                 Quaternion rotation = Quaternion.LookRotation(relativePos);
                 var cur = Quaternion.Lerp(transform.rotation, rotation, _frameTime * 10).eulerAngles;
-                _trsform.rotation = Quaternion.Euler(0, cur.y, 0);
+                _transform.rotation = Quaternion.Euler(0, cur.y, 0);
             }
             else
             {
@@ -206,8 +206,8 @@ public class Dragon : MonoBehaviour
         if (_target != null)
         {
             // Dying enemies are skipped so the attack animation is not started on a corpse.
-            var script = _target.GetComponent<Enemy>();
-            if (script._die)
+            var enemy = _target.GetComponent<Enemy>();
+            if (enemy._die)
             {
                 return;
             }

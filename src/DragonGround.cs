@@ -82,16 +82,16 @@ public class DragonGround : MonoBehaviour
                 {
                     resDragon = MN_Data.Instance.Totem[2];
                 }
-                GameObject temp = Instantiate(resDragon);
-                temp.transform.SetParent(MN_Layer.Instance._dragons);
+                GameObject dragonObj = Instantiate(resDragon);
+                dragonObj.transform.SetParent(MN_Layer.Instance._dragons);
                 FieldController fieldController = GetComponent<FieldController>();
                 // Height comes from the tile's row number, e.g. PosYNo 3 places the dragon at y
                 // 0.6.
-                temp.transform.position = new Vector3(transform.position.x, fieldController.Field.PosYNo * 0.2f, transform.position.z);
-                Dragon script = temp.GetComponent<Dragon>();
-                script.DragonGround = this; // ground 자신 연결;
-                _targetDragon = script;// 설치된 Dragon 오브젝트 연결;
-                MN_Data.Instance._myDragonList.Add(temp.GetComponent<Dragon>());
+                dragonObj.transform.position = new Vector3(transform.position.x, fieldController.Field.PosYNo * 0.2f, transform.position.z);
+                Dragon dragon = dragonObj.GetComponent<Dragon>();
+                dragon.DragonGround = this; // ground 자신 연결;
+                _targetDragon = dragon;// 설치된 Dragon 오브젝트 연결;
+                MN_Data.Instance._myDragonList.Add(dragonObj.GetComponent<Dragon>());
             }
         }
     }

@@ -336,7 +336,7 @@ public class Enemy : MonoBehaviour
          Gizmos.DrawWireSphere(transform.position, _thunderRange);
      }
 
-    public void Thunder(int damage, int idx, List<GameObject> go, eParticle_Type type = eParticle_Type.White)
+    public void Thunder(int damage, int idx, List<GameObject> chain, eParticle_Type type = eParticle_Type.White)
     {
         // Chain stops after the fifth hit; the last link deals damage with no further jump.
         if (idx >= 4)
@@ -353,7 +353,7 @@ public class Enemy : MonoBehaviour
             Damage(damage);
             HpUpdate(damage,type);
 
-            GameObject CloesetTarget = null;
+            GameObject closestTarget = null;
             List<GameObject> list = MN_Data.Instance._enemyList;
             float shortestDistance = Mathf.Infinity;
 
@@ -362,9 +362,9 @@ public class Enemy : MonoBehaviour
             {
                 bool contain = false;
                 // Enemies already struck in this chain are excluded so it never bounces back.
-                foreach (GameObject items in go)
+                foreach (GameObject hit in chain)
                 {
-                    if (items == item)
+                    if (hit == item)
                     {
                         contain = true;
                         break;
@@ -378,24 +378,24 @@ public class Enemy : MonoBehaviour
                 if (distanceTo < shortestDistance)
                 {
                     shortestDistance = distanceTo;
-                    CloesetTarget = item;
+                    closestTarget = item;
                 }
             }
 
             // 적중
-            if (CloesetTarget != null && shortestDistance <= _thunderRange)
+            if (closestTarget != null && shortestDistance <= _thunderRange)
             {
-                go.Add(CloesetTarget);
-                GameObject temp = Singleton<MN_ObjectPool>.Instance.PopFromPool(MN_Data.Instance.ReplaceParticleType(eParticle_Type.White));
-                temp.transform.position = this.transform.position;
-                temp.SetActive(true);
+                chain.Add(closestTarget);
+                GameObject bolt = Singleton<MN_ObjectPool>.Instance.PopFromPool(MN_Data.Instance.ReplaceParticleType(eParticle_Type.White));
+                bolt.transform.position = this.transform.position;
+                bolt.SetActive(true);
 
-                Vector3 relativePos = CloesetTarget.transform.position - temp.transform.position;
+                Vector3 relativePos = closestTarget.transform.position - bolt.transform.position;
                 Quaternion rotation = Quaternion.LookRotation(relativePos); // 타겟의 위치 결정
-                temp.transform.rotation = rotation;
+                bolt.transform.rotation = rotation;
                 // Bolt size scales with the jump length so the effect spans the gap.
-                temp.GetComponent<ParticleSystem>().startSize = Vector3.Magnitude(relativePos) * 0.35f;
-                CloesetTarget.GetComponent<Enemy>().Thunder(damage,idx,go,type);
+                bolt.GetComponent<ParticleSystem>().startSize = Vector3.Magnitude(relativePos) * 0.35f;
+                closestTarget.GetComponent<Enemy>().Thunder(damage,idx,chain,type);
             }
         });
     }

@@ -463,7 +463,7 @@ public class MN_Xml : MonoBehaviour
     }
 
     //기본 깔아둔 타일, 웨이폰트 = 현재 사용하지않음. 개발용
-    void BaseTileSvae()
+    void BaseTileSave()
     {
         List<CfgField> cfgFieldList = new List<CfgField>();
 
