@@ -38,9 +38,9 @@ public class CVS_BackGround : MonoBehaviour
 		for (int i = 0; i < biginPos.Length; ++i)
 			biginPos [i] = Clouds [i].position;
 
-        int dd = int.Parse(System.DateTime.Now.Hour + "");
+        int hour = System.DateTime.Now.Hour;
         // From hour 7 to 17 the daytime sprite replaces the default one.
-        if (dd < 18 && dd > 6)
+        if (hour < 18 && hour > 6)
         {
             sprite.sprite = texture2D;
             sprite.transform.localScale = new Vector3(20, 20, 20);

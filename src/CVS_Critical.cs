@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 /// <summary>
 /// Floating hit-value number shown at a world position, then returned to the pool after its
@@ -31,8 +29,7 @@ public class CVS_Critical : MonoBehaviour
 		// world units.
 		_textGold.transform.localScale = new Vector3(-0.002f, 0.002f, 0.02f);
 
-        Color _color;
-        _color = new Color(1, 1, 1, 1);
+        Color _color = new Color(1, 1, 1, 1);
 
         switch (_adType)
         {
@@ -96,7 +93,7 @@ public class CVS_Critical : MonoBehaviour
 		seq.Append(_textGold.transform.DOLocalJump(new Vector3(1.2f, 0, 0), 1, 1, delay));
 		// Halves the scale set above, so the shrink ends at half size in every axis.
 		seq.Join(_textGold.transform.DOScale(new Vector3(_textGold.transform.localScale.x * 0.5f, _textGold.transform.localScale.y * 0.5f, _textGold.transform.localScale.z * 0.5f), delay));
-		TweenerCore<float, float, FloatOptions> A = DOTween.To(() => _group.alpha, alpha => _group.alpha = alpha, 0.0f, delay);
+		DOTween.To(() => _group.alpha, alpha => _group.alpha = alpha, 0.0f, delay);
 
 		// Pooling is timed to match the tween length so the fade finishes first.
 		Invoke ("DestroyObj", delay);

@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 /// <summary>
 /// Floating "+gold" label; MakeUI adds _gold to the player's total at the moment it is shown.
@@ -42,7 +40,7 @@ public class CVS_Gold : MonoBehaviour
 		// A random sideways drift from -1 to 1 stops labels shown together from stacking.
 		seq.Append(_textGold.transform.DOLocalJump(new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, 0), 1, 1, delay));
 		seq.Join(_textGold.transform.DOScale(new Vector3(_textGold.transform.localScale.x * 0.5f, _textGold.transform.localScale.y * 0.5f, _textGold.transform.localScale.z * 0.5f), delay));
-		TweenerCore<float, float, FloatOptions> A = DOTween.To(() => _group.alpha, alpha => _group.alpha = alpha, 0.0f, delay);
+		DOTween.To(() => _group.alpha, alpha => _group.alpha = alpha, 0.0f, delay);
 
 		Invoke ("DestroyObj", delay);
 	}

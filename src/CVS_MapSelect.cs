@@ -535,10 +535,8 @@ public class CVS_MapSelect : MonoBehaviour {
     {
         // Each config field fills the tile at index field.No, so No must be below the number of
         // DragonGrounds children.
-        Dictionary<int, CfgField>.Enumerator enumerator = MN_Cfg.Instance.FieldDict.GetEnumerator();
-        while (enumerator.MoveNext())
+        foreach (CfgField field in MN_Cfg.Instance.FieldDict.Values)
         {
-            CfgField field = enumerator.Current.Value;
             Transform trsTile = TileList[field.No];
             Field tile = trsTile.GetComponent<FieldController>().Field;
             tile.CfgField = field;
@@ -547,10 +545,9 @@ public class CVS_MapSelect : MonoBehaviour {
             tile.PosYNo = 0;
             TileMeshList[field.No].material = MN_Res.Instance.GetTileMaterial(0);
 
-            Transform trs = trsTile.transform;
-            trs.SetParent(MN_Layer.Instance.DragonGrounds);
-            trs.name = field.No.ToString();
-            trs.position = field.Pos;
+            trsTile.SetParent(MN_Layer.Instance.DragonGrounds);
+            trsTile.name = field.No.ToString();
+            trsTile.position = field.Pos;
             trsTile.gameObject.SetActive(false);
         }
 
@@ -586,13 +583,12 @@ public class CVS_MapSelect : MonoBehaviour {
             FieldController fieldController = trsTile.GetComponent<FieldController>();
             fieldController.Field.CopyData(field_);
 
-            Transform trs = trsTile.transform;
-            trs.SetParent(MN_Layer.Instance.DragonGrounds);
-            trs.name = fieldController.Field.CfgFieldNo.ToString();
-            trs.position = fieldController.Field.CfgField.Pos;
+            trsTile.SetParent(MN_Layer.Instance.DragonGrounds);
+            trsTile.name = fieldController.Field.CfgFieldNo.ToString();
+            trsTile.position = fieldController.Field.CfgField.Pos;
             // Height comes from PosYNo in 0.2 steps above -0.6; for example PosYNo 3 gives y =
             // 0.0.
-            trs.position = new Vector3(trs.position.x, -0.6f + fieldController.Field.PosYNo * 0.2f, trs.position.z);
+            trsTile.position = new Vector3(trsTile.position.x, -0.6f + fieldController.Field.PosYNo * 0.2f, trsTile.position.z);
 
             if (field_.TileNo == 0)
             {
@@ -646,7 +642,7 @@ public class CVS_MapSelect : MonoBehaviour {
             // Copied so the closure sees this iteration's index, not the final loop value.
             int ii = i;
             child.gameObject.SetActive(false);
-            child.transform.localPosition = new Vector3(child.transform.localPosition.x, child.transform.localPosition.y -3, child.transform.localPosition.z);
+            child.localPosition = new Vector3(child.localPosition.x, child.localPosition.y -3, child.localPosition.z);
             Sequence seq = DOTween.Sequence();
             seq.SetId("seq_");
             seq.InsertCallback(i * 0.02f, () => {

@@ -49,8 +49,7 @@ public class CVS_MapShare : MonoBehaviour
         selectIdx = -1;
         // The tab object's name must parse as an integer from 0 to 2, or the call throws or the
         // lookups go out of range.
-        int idx  = int.Parse(trs.name);
-        selectTab = idx;
+        selectTab = int.Parse(trs.name);
         _active.position = trs.position;
         print(mapList[selectTab].Count+ "---------asd");
         // Mode 0 rebuilds cells from the current data; other modes reload from the server.
@@ -142,7 +141,7 @@ public class CVS_MapShare : MonoBehaviour
             {
                 deleteCnt = 0;
                 // 파일 삭제
-                string[] fileLists = System.IO.Directory.GetFiles(Application.persistentDataPath + string.Format("/CustomMap/"));
+                string[] fileLists = System.IO.Directory.GetFiles(Application.persistentDataPath + "/CustomMap/");
 
                 List<string> strFileLists = new List<string>();
 

@@ -50,7 +50,7 @@ public class CVS_NickName : MonoBehaviour
 
         // The reply must be an integer. If it isn't, int.Parse throws and the coroutine stops with
         // the panel still open.
-        int uno = int.Parse(www.text.ToString());
+        int uno = int.Parse(www.text);
 
         // 이미 사용중인 닉네임이면, 돌아가라..
         if (uno == 0) {

@@ -98,11 +98,11 @@ public class CVS_Rank : MonoBehaviour
     {
         yield return www;
 
-        var __json = Json.Read(www.text);
+        var __json = (Dictionary<string, object>)Json.Read(www.text);
 
-        object __rank = ((Dictionary<string, object>)__json)["rank"];
-        int __urRank = int.Parse(((Dictionary<string, object>)__json)["ur_rank"].ToString());
-        int __urScore = int.Parse(((Dictionary<string, object>)__json)["ur_score"].ToString());
+        object __rank = __json["rank"];
+        int __urRank = int.Parse(__json["ur_rank"].ToString());
+        int __urScore = int.Parse(__json["ur_score"].ToString());
 
         // 맵별 랭킹에 등록 되 있다면,
         if (__urRank != 0)
@@ -128,8 +128,7 @@ public class CVS_Rank : MonoBehaviour
                 {
                     Dictionary<string, object> __itemDic = item.Value as Dictionary<string, object>;
 
-                    stRankInfo __info;
-                    __info = new stRankInfo();
+                    stRankInfo __info = new stRankInfo();
 
                     foreach (var item2 in __itemDic)
                     {

@@ -157,8 +157,6 @@ public class CVS_UI : MonoBehaviour
 		}
 	}
 
-	static DG.Tweening.TweenCallback ds;
-	static DG.Tweening.TweenCallback dt;
 	void OnEnable ()
 	{
 		SetMapDesc ();
@@ -533,7 +531,7 @@ public class CVS_UI : MonoBehaviour
 		int i = _stage;
 		// Scale grows 0.01 per stage and is capped at 1.5. Example: stage 30 gives 1.3, and stage
 		// 50 and above give 1.5.
-		float scale = 1 + (((float)i / 10f) * 0.1f);
+		float scale = 1 + ((i / 10f) * 0.1f);
 		if (scale > 1.5f) {
 			scale = 1.5f;
 		}
@@ -592,7 +590,7 @@ public class CVS_UI : MonoBehaviour
 				MN_Layer.Instance.ShowToast (MN_Data.Instance.GetLangText ("boss_desc"));
 			}
 
-			GameObject enemy = Instantiate (enemyObj) as GameObject;
+			GameObject enemy = Instantiate (enemyObj);
 			// Bosses are 0.5 larger than normal enemies and are instantiated, not pooled, which is
 			// why ResetEnemy destroys them.
 			enemy.transform.localScale = new Vector3 (scale + 0.5f, scale + 0.5f, scale + 0.5f);
@@ -610,7 +608,7 @@ public class CVS_UI : MonoBehaviour
 			for (int j = 0; j < 10; j++) {
 				DG.Tweening.Sequence createMonsterSeq = DOTween.Sequence();
 				createMonsterSeq.SetId ("EnemyCreate");
-				createMonsterSeq.InsertCallback ((float)j, delegate {
+				createMonsterSeq.InsertCallback (j, delegate {
 					if (MN_Layer.Instance.CVS_UI.gameObject.activeSelf == false)
 						return;
 
@@ -704,7 +702,7 @@ public class CVS_UI : MonoBehaviour
 						break;
 					}
 				}
-				GameObject newObj = Instantiate (dragonObj) as GameObject;
+				GameObject newObj = Instantiate (dragonObj);
 				newObj.transform.SetParent (MN_Layer.Instance._dragons);
 				FieldController fc = _ground.GetComponent<FieldController> ();
 				newObj.transform.position = new Vector3 (_ground.transform.position.x, fc.Field.PosYNo * 0.2f, _ground.transform.position.z);
@@ -754,7 +752,7 @@ public class CVS_UI : MonoBehaviour
 	public void ManaUpdate()
 	{
 		float value = MN_Data.Instance._userMana / 100f;
-		var iTween = DOTween.To (() => _imgManaBar.fillAmount, value2 => _imgManaBar.fillAmount = value2, value, 0.5f);
+		DOTween.To (() => _imgManaBar.fillAmount, value2 => _imgManaBar.fillAmount = value2, value, 0.5f);
 		_txtMana.text = MN_Data.Instance._userMana.ToString()+"/100";
 	}
 

@@ -212,8 +212,7 @@ public class Dragon : MonoBehaviour
                 return;
             }
 
-            var attckTarget = _target;
-            _atkParticle._target = attckTarget;
+            _atkParticle._target = _target;
             _ani.SetBool("AtkIng", true);
         }
     }

@@ -21,7 +21,6 @@ public class Enemy : MonoBehaviour
     public Material[] _colorList;
     private float _thunderRange = 2f;
     private float _hpScale;
-    private float _hpScale_;
     public bool _die;
     public bool _die2;
     public GameObject thunderParticle;
@@ -107,7 +106,6 @@ public class Enemy : MonoBehaviour
         slowSpeed = 1f;
         // Remember the full bar width once; the width is rescaled from this on every hit.
         _hpScale = _hpRender.transform.localScale.x;
-        _hpScale_ = _hpScale;
     }
 
     private void Start()
@@ -137,7 +135,7 @@ public class Enemy : MonoBehaviour
         _targetIndex = 0;
         _hpRender.material = _colorList[2];
         _hpRender.gameObject.SetActive(true);
-        _hpRender.transform.localScale = new Vector3(_hpScale_,_hpRender.transform.localScale.y,_hpRender.transform.localScale.z);
+        _hpRender.transform.localScale = new Vector3(_hpScale,_hpRender.transform.localScale.y,_hpRender.transform.localScale.z);
         // Index 0 is targeted first, and GetNextWavePoint then reads index 0 again before
         // advancing.
         _target = MN_Data.Instance._wavePoints[_targetIndex].Pos;
@@ -155,8 +153,7 @@ public class Enemy : MonoBehaviour
     public void Damage(int ad)
     {
         _hp -= ad;
-        var hpLeft = _hp;
-        _queue.Enqueue(hpLeft);
+        _queue.Enqueue(_hp);
         if (_hp <=0)
         {
             _die = true;
@@ -423,7 +420,7 @@ public class Enemy : MonoBehaviour
                 {
                     _ani.SetBool("Init2",false); // 이동
                     _ani.SetTrigger("Death");
-                    transform.DOMoveY(-0f, 2f).OnComplete(() =>
+                    transform.DOMoveY(0f, 2f).OnComplete(() =>
                     {
                         ResetObject();
                     });
@@ -445,7 +442,7 @@ public class Enemy : MonoBehaviour
                         _ani.SetTrigger("Death");
                     }
                     MN_Sound.Instance.PlayEffect("boom2");
-                    transform.DOMoveY(-0f, 2f).OnComplete(() =>
+                    transform.DOMoveY(0f, 2f).OnComplete(() =>
                     {
                         ResetObject();
                     });

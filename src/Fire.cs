@@ -82,7 +82,6 @@ public class Fire : MonoBehaviour
         // _end blocks further movement and repeat hits while the shrink plays.
         _end = true;
         _target.GetComponent<Enemy>().HpUpdate(_ad, _type);
-         ParticleSystem ps = _shot.GetComponent<ParticleSystem>();
         _shot.transform.DOScale(Vector3.zero, 0.5f).OnComplete(() =>
         {
             DestroyParticle();

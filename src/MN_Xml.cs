@@ -53,9 +53,8 @@ public class MN_Xml : MonoBehaviour
 
     public void CfgFieldRead()
     {
-        TextAsset xmlText = new TextAsset();
         // Resources.Load returns null when the asset is missing, and reading .text then throws.
-        xmlText = Resources.Load<TextAsset>("CfgField");
+        TextAsset xmlText = Resources.Load<TextAsset>("CfgField");
 
         XmlDocument document = new XmlDocument();
 
@@ -86,18 +85,18 @@ public class MN_Xml : MonoBehaviour
     {
 
         // Both folders are created up front so Directory.GetFiles never meets a missing directory.
-        DirectoryInfo directoryInfo = new DirectoryInfo(Application.persistentDataPath + string.Format("/CustomMap/"));
+        DirectoryInfo directoryInfo = new DirectoryInfo(Application.persistentDataPath + "/CustomMap/");
         if (directoryInfo.Exists == false)
             directoryInfo.Create();
 
-        DirectoryInfo directoryInfo2 = new DirectoryInfo(Application.persistentDataPath + string.Format("/DownMap/"));
+        DirectoryInfo directoryInfo2 = new DirectoryInfo(Application.persistentDataPath + "/DownMap/");
         if (directoryInfo2.Exists == false)
             directoryInfo2.Create();
 
 
 
         //우선 Map 폴더 안의 map.xml이 존재하는지 확인하여 list add
-        string[] filePaths = Directory.GetFiles(Application.persistentDataPath + string.Format("/CustomMap/"));
+        string[] filePaths = Directory.GetFiles(Application.persistentDataPath + "/CustomMap/");
         List<string> fileUrls = new List<string>();
 
         foreach (string fileUrl in filePaths)
@@ -135,11 +134,11 @@ public class MN_Xml : MonoBehaviour
     {
         List<Map> pipeList = new List<Map>();
 
-        DirectoryInfo directoryInfo2 = new DirectoryInfo(Application.persistentDataPath + string.Format("/DownMap/"));
+        DirectoryInfo directoryInfo2 = new DirectoryInfo(Application.persistentDataPath + "/DownMap/");
         if (directoryInfo2.Exists == false)
             directoryInfo2.Create();
 
-        string[] filePaths = Directory.GetFiles(Application.persistentDataPath + string.Format("/DownMap/"));
+        string[] filePaths = Directory.GetFiles(Application.persistentDataPath + "/DownMap/");
         List<string> fileUrls = new List<string>();
 
         foreach (string fileUrl in filePaths)
@@ -179,10 +178,9 @@ public class MN_Xml : MonoBehaviour
 
         for(int i = 0; i < MN_Data.Instance._baseMapCnt; i ++ )
         {
-            TextAsset xmlText = new TextAsset();
             // Assets are BaseMap_0 to BaseMap_{n-1}, e.g. a count of 3 loads BaseMap_0, BaseMap_1
             // and BaseMap_2. A missing one throws on .text.
-            xmlText = Resources.Load<TextAsset>("BaseMap_" + i);
+            TextAsset xmlText = Resources.Load<TextAsset>("BaseMap_" + i);
 
             XmlDocument document = new XmlDocument();
 
@@ -275,7 +273,7 @@ public class MN_Xml : MonoBehaviour
             int hp = int.Parse(wayElement.GetAttribute("hp"));
             int gold = int.Parse(wayElement.GetAttribute("p"));
             // Only ib = 1 marks a boss; any other integer is a normal wave.
-            bool isBoss = int.Parse(wayElement.GetAttribute("ib")) == 1? true : false;
+            bool isBoss = int.Parse(wayElement.GetAttribute("ib")) == 1;
 
             EnemyInfo enemyInfo = new EnemyInfo();
             enemyInfo._no       = no;
@@ -473,8 +471,8 @@ public class MN_Xml : MonoBehaviour
             Transform tr = this.transform.GetChild(i);
 
             CfgField cfgField = new CfgField();
-            cfgField.SetData(i, 0, tr.transform.position.x,
-                tr.transform.position.y, tr.transform.position.z);
+            cfgField.SetData(i, 0, tr.position.x,
+                tr.position.y, tr.position.z);
             cfgFieldList.Add(cfgField);
         }
 
@@ -501,8 +499,7 @@ public class MN_Xml : MonoBehaviour
                 }
             }
 
-            var tmp = Convert.ToBase64String(output.ToArray());
-            return tmp;
+            return Convert.ToBase64String(output.ToArray());
         }
     }
 

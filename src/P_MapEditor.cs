@@ -78,8 +78,8 @@ public class P_MapEditor : MonoBehaviour {
 
 		_IF_Name.text = string.Empty;
 
-		GO_PnName.gameObject.SetActive( false );
-		GO_PnDesc.gameObject.SetActive( false );
+		GO_PnName.SetActive( false );
+		GO_PnDesc.SetActive( false );
 
 		selectIdx 			= 0;
 		_step 				= 0;

@@ -22,7 +22,7 @@ public class ScrollOptimization : MonoBehaviour
         CellRemoves();
         for (int i = 0; i < count; i++)
         {
-            GameObject cell = Instantiate(cellPrefab) as GameObject;
+            GameObject cell = Instantiate(cellPrefab);
             cell.name = i.ToString();
             // Placed in the content as the prefab stands, not where the prefab lies in the world.
             cell.transform.SetParent(content, false);
