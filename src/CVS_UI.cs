@@ -507,7 +507,7 @@ public class CVS_UI : MonoBehaviour
 			AdsCheck ();
 			// In endless mode, a wave started after losing HP steps back two stages, or one from
 			// stage 1. A boss rollback also undoes _bossNo, and HP refills to 20.
-			if (MN_Data.Instance._userHp != 20) {
+			if (MN_Data.Instance._userHp != MN_Data.MAX_HP) {
 				if (_stage == 1) {
 					_stage--;
 				}else {
@@ -517,7 +517,7 @@ public class CVS_UI : MonoBehaviour
 			if ((_stage + 1) % 10 == 0) {
 				_bossNo--;
 			}
-			MN_Data.Instance._userHp = 20;
+			MN_Data.Instance._userHp = MN_Data.MAX_HP;
 		}
 
 		if (_mapIdx != 2) {			
@@ -751,16 +751,16 @@ public class CVS_UI : MonoBehaviour
 
 	public void ManaUpdate()
 	{
-		float value = MN_Data.Instance._userMana / 100f;
+		float value = MN_Data.Instance._userMana / (float)MN_Data.MAX_MANA;
 		DOTween.To (() => _imgManaBar.fillAmount, value2 => _imgManaBar.fillAmount = value2, value, 0.5f);
-		_txtMana.text = MN_Data.Instance._userMana.ToString()+"/100";
+		_txtMana.text = MN_Data.Instance._userMana.ToString()+"/"+MN_Data.MAX_MANA;
 	}
 
 	public void HpUpdate()
 	{
-		float value = MN_Data.Instance._userHp / 20f;
+		float value = MN_Data.Instance._userHp / (float)MN_Data.MAX_HP;
 		_imgHpBar.fillAmount = value;
-		_txtHp.text = MN_Data.Instance._userHp.ToString()+"/20";
+		_txtHp.text = MN_Data.Instance._userHp.ToString()+"/"+MN_Data.MAX_HP;
 	}
 
 	/// <summary>

@@ -12,8 +12,8 @@ using UnityEngine.UI;
 public class MN_Data : Singleton<MN_Data>
 {
     const int START_GOLD = 300;
-    const int MAX_HP = 20;
-    const int MAX_MANA = 100;
+    public const int MAX_HP = 20;
+    public const int MAX_MANA = 100;
 
     public List<Map> mapList = new List<Map>();
     /// <summary>
