@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 14, 15 and 22 (the map editor and map files) and 20, 21 (toasts, numbers, small parts).
+/// The map editor and the map files, toasts, floating numbers and small parts.
 /// </summary>
 public class MapJobs
 {
@@ -22,7 +22,7 @@ public class MapJobs
         string.Join(",", m.enemyInfoList.Select(e => e._no + ":" + e._hp + ":" + e._gold + ":" + e._isBoss)));
 
     [Fact]
-    public void J14_EditorNewMap()
+    public void EditorNewMap()
     {
         using Game g = new Game();
         g.Wait(5);
@@ -82,7 +82,7 @@ public class MapJobs
     }
 
     [Fact]
-    public void J15_EditAndDeleteCustomMap()
+    public void EditAndDeleteCustomMap()
     {
         string dir = Game.Seed();
         string path = Game.WriteMap(dir, "Mine.xml", "Mine", -1);
@@ -121,7 +121,7 @@ public class MapJobs
     }
 
     [Fact]
-    public void J20_ToastsAndFloatingNumbers()
+    public void ToastsAndFloatingNumbers()
     {
         using Game g = new Game();
         g.Wait(2);
@@ -155,7 +155,7 @@ public class MapJobs
     static float Turn(float from, float to) => ((to - from) % 360 + 540) % 360 - 180;
 
     [Fact]
-    public void J21_SmallParts()
+    public void SmallParts()
     {
         using Game g = new Game();
         g.Wait(5);
@@ -210,7 +210,7 @@ public class MapJobs
     }
 
     [Fact]
-    public void J22_MapFiles()
+    public void MapFiles()
     {
         string dir = Game.Seed();
         string a = Game.WriteMap(dir, "A.xml", "A", -1);

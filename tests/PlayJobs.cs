@@ -4,12 +4,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 and 3 to 13 of JOBS.md, one test each, through the Player's scene and runner.
+/// The jobs played offline, one test each, through the Player's scene and runner.
 /// </summary>
 public class PlayJobs
 {
     [Fact]
-    public void J01_Start()
+    public void Start()
     {
         string dir = Game.Seed();
         PlayerPrefs.SetFloat("BGM_VOLUME", 0.8f);
@@ -51,7 +51,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J03_MapList()
+    public void MapList()
     {
         string dir = Game.Seed();
         Game.WriteMap(dir, "Mine.xml", "Mine", -1);
@@ -86,7 +86,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J04_PlayStageMap()
+    public void PlayStageMap()
     {
         using Game g = new Game();
         g.Play();
@@ -119,7 +119,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J05_BuyDragon()
+    public void BuyDragon()
     {
         using Game g = new Game();
         g.Play();
@@ -162,7 +162,7 @@ public class PlayJobs
     /// hidden one (20) near its end.
     /// </summary>
     [Fact]
-    public void J06_DragonsFight()
+    public void DragonsFight()
     {
         int[] tiles = { 73, 65, 57, 74, 66 };
         string dir = Game.Seed("Tile_73", 1, "Tile_65", 2, "Tile_57", 3, "Tile_74", 4, "Tile_66", 5, "Tile_6", 20);
@@ -205,7 +205,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J07_Merge()
+    public void Merge()
     {
         string dir = Game.Seed("Tile_65", 1, "Tile_49", 1, "Tile_33", 1, "Tile_57", 2);
         using Game g = new Game(dir);
@@ -228,7 +228,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J08_Upgrade()
+    public void Upgrade()
     {
         string dir = Game.Seed("Tile_65", 6, "Tile_49", 6, "Gold", 30);
         using Game g = new Game(dir);
@@ -254,7 +254,7 @@ public class PlayJobs
         Enumerable.Range(0, 80).OrderBy(i => Math.Pow(g.Tile(i).position.x - p.x, 2) + Math.Pow(g.Tile(i).position.z - p.z, 2)).First().ToString();
 
     [Fact]
-    public void J09_SkillsAndMana()
+    public void SkillsAndMana()
     {
         using Game g = new Game();
         g.Play();
@@ -298,7 +298,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J10_MissionsAndTotems()
+    public void MissionsAndTotems()
     {
         string dir = Game.Seed("Stage", 30, "Gold", 300, "Mission_0", 4);
         using Game g = new Game(dir);
@@ -322,7 +322,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J11_EndlessMap()
+    public void EndlessMap()
     {
         string dir = Game.NewDir();
         using (Game g = new Game(dir, keep: true))
@@ -357,7 +357,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J12_GameControls()
+    public void GameControls()
     {
         using Game g = new Game();
         g.Play();
@@ -402,7 +402,7 @@ public class PlayJobs
     }
 
     [Fact]
-    public void J13_RewardedAd()
+    public void RewardedAd()
     {
         using Game g = new Game();
         g.Play();

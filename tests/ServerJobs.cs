@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The online jobs (2, 16, 17, 18) against the server stand-in, and the offline one (19).
+/// The online jobs against the server stand-in, and the same screens offline.
 /// </summary>
 public class ServerJobs
 {
@@ -52,7 +52,7 @@ public class ServerJobs
     }
 
     [Fact]
-    public void J02_NicknameOnline()
+    public void NicknameOnline()
     {
         using Server sv = new Server("{\"players\":[" + Ann + "]}");
         using Game g = new Game(server: sv.Url);
@@ -70,7 +70,7 @@ public class ServerJobs
     }
 
     [Fact]
-    public void J16_Upload()
+    public void Upload()
     {
         using Server sv = new Server();
         string dir = Game.Seed();
@@ -114,7 +114,7 @@ public class ServerJobs
     }
 
     [Fact]
-    public void J17_Leaderboard()
+    public void Leaderboard()
     {
         string dir = Game.Seed();
         File.WriteAllText(Path.Combine(dir, "device_id"), "me");
@@ -158,7 +158,7 @@ public class ServerJobs
     }
 
     [Fact]
-    public void J18_SharedMaps()
+    public void SharedMaps()
     {
         using Server sv = new Server("{\"lastMap\":4,\"players\":[" + Ann + "],\"maps\":[{\"id\":4,\"uno\":1,\"nm\":\"Shared\",\"pc\":5,\"md\":\"" + Zip(Game.MapXml("Shared", -1)) +
             "\"}],\"scores\":[{\"uuid\":4,\"uno\":1,\"scr\":65}]}");
@@ -226,7 +226,7 @@ public class ServerJobs
     }
 
     [Fact]
-    public void J19_Offline()
+    public void Offline()
     {
         using Server sv = new Server();
         string dir = Game.Seed();
