@@ -69,7 +69,7 @@ public class Cell_Skill : MonoBehaviour
     {
         //a에서 b로 변환(To - float a,float b,float duration)로 런마다 자연스럽게 변한다
 
-        float fillAmount = (float)startTime / (float)CoolTime;
+        float fillAmount = (float)startTime / CoolTime;
         // Each tween runs one second so the fill moves smoothly between ticks; CoolTime 0 would
         // divide by zero.
         DOTween.To(() => IMG_Cool.fillAmount, x => IMG_Cool.fillAmount = x, fillAmount, 1).SetEase(Ease.Linear).SetId("UpdateSkillColl");
